@@ -1,0 +1,628 @@
+using System;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+
+namespace sample
+{
+    public static partial class Shape
+    {
+        [Serializable]
+        public struct T2N3V3 : IEquatable<T2N3V3>, System.Collections.IStructuralEquatable
+        {
+            /// <summary>
+            /// The field order TexCoord, Normal, Position matches the T2fN3fV3f layout that
+            /// Sphere.Draw gives to InterleavedArrays. Reordering these fields would make GL read
+            /// normals as positions.
+            /// </summary>
+            public OpenTK.Vector2 TexCoord;
+            public OpenTK.Vector3 Normal;
+            public OpenTK.Vector3 Position;
+
+            /// <summary>
+            /// Mixes Position, Normal and TexCoord in that order, starting from 0. Each step folds
+            /// in the previous value shifted both ways, and overflow wraps. Equals compares the
+            /// same three fields, so equal values hash equal.
+            /// </summary>
+            public int GetHashCode(System.Collections.IEqualityComparer comp)
+            {
+                int num = default(int);
+                num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector3>(comp, Position) + ((num << 6) + (num >> 2));
+                num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector3>(comp, Normal) + ((num << 6) + (num >> 2));
+                num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector2>(comp, TexCoord) + ((num << 6) + (num >> 2));
+                return num;
+            }
+
+            public override int GetHashCode()
+            {
+                return this.GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+            }
+
+            public bool Equals(object obj, System.Collections.IEqualityComparer comp)
+            {
+                // Any object that is not a T2N3V3, including null, is unequal.
+                if (!LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<T2N3V3>(obj)) return false; else
+                {
+                    var x = (T2N3V3)obj;
+                    ref T2N3V3 other = ref x;
+                    return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector2>(comp, this.TexCoord, other.TexCoord) ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector3>(comp, this.Normal, other.Normal) ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector3>(comp, this.Position, other.Position) : false : false;
+                }
+            }
+
+            public T2N3V3(OpenTK.Vector2 v, OpenTK.Vector3 n, OpenTK.Vector3 p)
+            {
+                TexCoord = v;
+                Normal = n;
+                Position = p;
+            }
+
+            public bool Equals(T2N3V3 obj) {
+                ref T2N3V3 other = ref obj;
+                // The ER comparison treats NaN components as equal to themselves. This keeps
+                // Equals reflexive for use as a dictionary key.
+                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector2>(TexCoord, other.TexCoord) ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector3>(Normal, other.Normal) ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector3>(Position, other.Position) : false : false;
+            }
+
+            public override bool Equals(object obj) {
+                return LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<T2N3V3>(obj) ? this.Equals((T2N3V3)obj) : false;
+            }
+        }
+
+        /// <summary>
+        /// Writes the value in F#'s %A structured format as one line on standard output.
+        /// </summary>
+        internal static void PrintValue<T>(T array)
+        {
+            var array_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<T, Unit>, System.IO.TextWriter, Unit, Unit, T>("%A");
+            PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<T, Unit>>(
+                Console.Out, array_).Invoke(array);
+        }
+
+        [Serializable]
+        public abstract class ShapeBase
+        {
+            internal bool bCreate;
+            internal int vi;
+            internal int ei;
+            internal int count;
+
+            public int vboID
+            {
+                get { return vi; }
+
+                set { vi = value; }
+            }
+
+            public int eboID
+            {
+                get { return ei; }
+                set { ei = value; }
+            }
+
+            public int TriangelCount
+            {
+                get { return count; }
+                set { count = value; }
+            }
+
+            public bool IsCreate
+            {
+                get { return bCreate; }
+                set { bCreate = value; }
+            }
+
+            public abstract void Draw();
+
+            /// <summary>
+            /// Every read returns a new function whose Invoke does nothing.
+            /// </summary>
+            public FSharpFunc<Unit, Unit> InitQ => new InitQFunc();
+
+            public abstract void Init();
+        }
+
+        [Serializable]
+        internal class InitQFunc : FSharpFunc<Unit, Unit>
+        {
+            internal InitQFunc()
+            {
+            }
+
+            public override Unit Invoke(Unit unitVar0)
+            {
+                // null is how F# represents the unit value.
+                return null;
+            }
+        }
+
+        [Serializable]
+        public partial class Sphere : ShapeBase
+        {
+            internal float rad;
+            internal int lev;
+
+            public override void Draw()
+            {
+                // Draw creates the buffers lazily on its first call, so a GL context must be
+                // current at that point.
+                bool flag = this.bCreate;
+                if (!flag)
+                {
+                    this.Init();
+                }
+
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, this.vi);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ElementArrayBuffer, this.ei);
+                // Stride 0 and offset 0 mean the vertices are read tightly packed from the start
+                // of the array buffer bound just above, so that bind must come first.
+                OpenTK.Graphics.OpenGL.GL.InterleavedArrays(OpenTK.Graphics.OpenGL.InterleavedArrayFormat.T2fN3fV3f, 0, IntPtr.Zero);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, this.count, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, IntPtr.Zero);
+            }
+
+            /// <summary>
+            /// Init does not check IsCreate. Calling it again generates new buffers and replaces vi
+            /// and ei.
+            /// </summary>
+            public override void Init()
+            {
+                Sphere sphere = this;
+                int size = 6;
+                T2N3V3[] array = ArrayModule.Create<T2N3V3>(size, default(T2N3V3));
+                array[0] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), OpenTK.Vector3.UnitX, OpenTK.Vector3.UnitX * this.rad);
+                array[1] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), OpenTK.Vector3.UnitY, OpenTK.Vector3.UnitY * this.rad);
+                array[2] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), OpenTK.Vector3.UnitZ, OpenTK.Vector3.UnitZ * this.rad);
+                array[3] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), -OpenTK.Vector3.UnitX, -OpenTK.Vector3.UnitX * this.rad);
+                array[4] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), -OpenTK.Vector3.UnitY, -OpenTK.Vector3.UnitY * this.rad);
+                array[5] = new T2N3V3(new OpenTK.Vector2(0.0f, 0.0f), -OpenTK.Vector3.UnitZ, -OpenTK.Vector3.UnitZ * this.rad);
+                // These are eight triangles over the six axis points, forming an octahedron. For
+                // example, 1,2,0 is +Y, +Z, +X.
+                int[] indexValues = new int[] { 1, 2, 0, 0, 2, 4, 0, 4, 5, 5, 1, 0, 1, 3, 2, 4, 2, 3, 4, 3, 5, 1, 5, 3 };
+                Tuple<T2N3V3[], int[]> result = sphere.Sub(array, indexValues);
+                T2N3V3[] item = result.Item1;
+                int[] item2 = result.Item2;
+                int num = 0;
+                int num2 = 0;
+                OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out num);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, num);
+                // The byte size is 32 per vertex: T2N3V3 holds 2 + 3 + 3 floats of 4 bytes each. A
+                // change to the struct's fields must change this figure too.
+                OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer,new IntPtr(32 * item.Length),item,OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
+                OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out num2);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ElementArrayBuffer, num2);
+                // Indices are 4-byte ints, which matches the UnsignedInt type that Draw passes to
+                // DrawElements.
+                OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ElementArrayBuffer,new IntPtr(4 * item2.Length),item2,OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
+                vi = num;
+                ei = num2;
+                // count holds the number of indices (three per triangle), not the number of
+                // triangles. DrawElements in Draw expects exactly this.
+                count = item2.Length;
+                bCreate = true;
+            }
+
+            /// <summary>
+            /// Pushes the chord midpoint back onto the sphere. With rad 2, the midpoint of (2,0,0)
+            /// and (0,2,0) is (1,1,0), giving normal (0.707,0.707,0) and position (1.414,1.414,0).
+            /// The two positions must not be opposite points, or the midpoint is zero and cannot be
+            /// normalized.
+            /// </summary>
+            public T2N3V3 GetMidValue(T2N3V3 first, T2N3V3 second)
+            {
+                OpenTK.Vector3 nm = OpenTK.Vector3.Normalize(OpenTK.Vector3.Lerp(first.Position, second.Position, 0.5f));
+                OpenTK.Vector3 mnm = nm * rad;
+                OpenTK.Vector2 tc = OpenTK.Vector2.Normalize(OpenTK.Vector2.Lerp(first.TexCoord, second.TexCoord, 0.5f));
+                return new T2N3V3(tc, nm, mnm);
+            }
+
+            /// <summary>
+            /// Splits one triangle into four using its edge midpoints. The returned indices point
+            /// into the six-vertex array returned with them, not into any larger buffer. All four
+            /// new triangles keep the winding of v1, v2, v3.
+            /// </summary>
+            public Tuple<T2N3V3[], int[]> Subdivide(T2N3V3 v1, T2N3V3 v2, T2N3V3 v3)
+            {
+                Sphere v = this;
+                int size = 6;
+                T2N3V3[] array = ArrayModule.Create<T2N3V3>(size, default(T2N3V3));
+                array[0] = v1;
+                array[1] = v.GetMidValue(v1, v2);
+                array[2] = v.GetMidValue(v3, v1);
+                array[3] = v2;
+                array[4] = v.GetMidValue(v2, v3);
+                array[5] = v3;
+                int[] array_1 = ArrayModule.Create<int>(12, 0);
+                // Layout: 0=v1, 1=mid(v1,v2), 2=mid(v3,v1), 3=v2, 4=mid(v2,v3), 5=v3. The
+                // triangles are the corner at v1, the centre, the corner at v2 and the corner at
+                // v3.
+                array_1[0] = 0;
+                array_1[1] = 1;
+                array_1[2] = 2;
+                array_1[3] = 2;
+                array_1[4] = 1;
+                array_1[5] = 4;
+                array_1[6] = 4;
+                array_1[7] = 1;
+                array_1[8] = 3;
+                array_1[9] = 2;
+                array_1[10] = 4;
+                array_1[11] = 5;
+                return new Tuple<T2N3V3[], int[]>(array, array_1);
+            }
+        }
+
+        [Serializable]
+        internal class PrintTypeFunc : FSharpTypeFunc
+        {
+            internal PrintTypeFunc()
+            {
+            }
+
+            /// <summary>
+            /// Builds a printer for the requested type on each call.
+            /// </summary>
+            public override object Specialize<T>()
+            {
+                return new PrintFunc<T>(this);
+            }
+        }
+
+        [Serializable]
+        internal class PrintFunc<T> : FSharpFunc<T, Unit>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public PrintTypeFunc typeFunc;
+
+            internal PrintFunc(PrintTypeFunc e)
+            {
+                this.typeFunc = e;
+            }
+
+            public override Unit Invoke(T array)
+            {
+                PrintTypeFunc e = typeFunc;
+                PrintValue<T>(array);
+                return null;
+            }
+        }
+
+        [Serializable]
+        public class Cube : ShapeBase
+        {
+            internal int id;
+            internal System.Drawing.Color color;
+            internal OpenTK.Vector3[] v8;
+
+            public override void Draw()
+            {
+                var created = true;
+                Cube self = this;
+                if (bCreate != created)
+                {
+                    Init();
+                }
+
+                OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.VertexArray);
+                OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.NormalArray);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, this.vi);
+                OpenTK.Graphics.OpenGL.GL.VertexPointer(3, OpenTK.Graphics.OpenGL.VertexPointerType.Float, 0, IntPtr.Zero);
+                // The push and pop keep the translation to this cube, so later draws are not
+                // shifted.
+                OpenTK.Graphics.OpenGL.GL.PushMatrix();
+                // An Index outside 0..7 draws the cube untranslated. v8 serves both as the vertex
+                // data and as the offset table, so it needs at least eight entries: the face
+                // indices below reach 7.
+                if ((id >= 0) && (id < 8))
+                {
+                    OpenTK.Graphics.OpenGL.GL.Translate(v8[id]);
+                }
+
+                Cube cube = self;
+                OpenTK.Graphics.OpenGL.GL.Color3(cube.Color);
+                // Each face is drawn with one normal set for the whole face. The six index lists
+                // pick four corners each.
+                OpenTK.Graphics.OpenGL.GL.Normal3(OpenTK.Vector3.UnitZ);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 0, 1, 2, 0, 2, 3 });
+                OpenTK.Graphics.OpenGL.GL.Normal3(OpenTK.Vector3.UnitY);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 4, 5, 1, 4, 1, 0 });
+                OpenTK.Graphics.OpenGL.GL.Normal3(OpenTK.Vector3.UnitX);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 4, 0, 3, 4, 3, 7 });
+                OpenTK.Graphics.OpenGL.GL.Normal3(-OpenTK.Vector3.UnitY);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 3, 2, 6, 3, 6, 7 });
+                OpenTK.Graphics.OpenGL.GL.Normal3(-OpenTK.Vector3.UnitX);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 1, 5, 6, 1, 6, 2 });
+                OpenTK.Graphics.OpenGL.GL.Normal3(-OpenTK.Vector3.UnitZ);
+                OpenTK.Graphics.OpenGL.GL.DrawElements(OpenTK.Graphics.OpenGL.BeginMode.Triangles, 6, OpenTK.Graphics.OpenGL.DrawElementsType.UnsignedInt, new int[] { 5, 4, 7, 5, 7, 6 });
+                OpenTK.Graphics.OpenGL.GL.PopMatrix();
+            }
+
+            public override void Init()
+            {
+                Cube cube = this;
+                int num = 0;
+                OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out num);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, num);
+                OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, new IntPtr(12 * v8.Length), v8, OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
+                vi = num;
+                bCreate = true;
+                // Seeded from the object's hash, which Cube does not override. Each instance gets
+                // its own colour, but that colour is not reproducible between runs. Next's upper
+                // bound is exclusive, so each channel is 0..254.
+                var random = new Random(GetHashCode());
+                // Init overwrites any Color set before the first Draw.
+                cube.Color = System.Drawing.Color.FromArgb(random.Next(0, 255), random.Next(0, 255), random.Next(0, 255));
+            }
+
+            public int Index
+            {
+                get { return id; }
+                set { id = value; }
+            }
+
+            public System.Drawing.Color Color
+            {
+                get { return color; }
+                set { color = value; }
+            }
+        }
+
+        [Serializable]
+        public class Camera
+        {
+            internal OpenTK.Vector3 eye;
+            internal double eyeLength;
+            internal double yangle;
+            internal double xangle;
+
+            public OpenTK.Vector3 Eye {
+                get { return eye; }
+                set { eye = value; }
+            }
+
+            public double EyeLength
+            {
+                get { return eyeLength; }
+                set {
+                    // Negative lengths become 0.1. Zero is accepted as is.
+                    if (value < 0.0)
+                    {
+                        eyeLength = 0.1;
+                    }
+                    else
+                    {
+                        eyeLength = value;
+                    }
+                }
+            }
+
+            public double YAngle {
+                get { return yangle; }
+                set {
+                    // Only the upper bound is checked. Anything above π snaps to 0, not to π, and
+                    // negative values pass through unchanged.
+                    if (value > Math.PI)
+                    {
+                        yangle = 0.0;
+                    }
+                    else
+                    {
+                        yangle = value;
+                    }
+                }
+            }
+
+            public double XAngle {
+                get { return xangle; }
+                set {
+                    // Every assignment is printed, including the raw value before it is wrapped.
+                    var angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, Unit>, System.IO.TextWriter, Unit, Unit, double>("xangle:%f");
+                    PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, Unit>>(
+                        Console.Out, angle_).Invoke(value);
+                    // This is not a modulo. For example, 6.4 becomes 0 and -0.1 becomes exactly
+                    // 2π, so a step across the boundary loses its remainder.
+                    if (value > (2.0 * Math.PI))
+                    {
+                        xangle = 0.0;
+                    }
+                    else if (value < 0.0)
+                    {
+                        xangle = (2.0 * Math.PI);
+                    }
+                    else
+                    {
+                        xangle = value;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// Spherical offset from the eye: xangle turns in the XZ plane and yangle lifts toward
+            /// +Y. With eye at the origin and eyeLength 5, angles 0,0 give (5,0,0) and yangle π/2
+            /// gives (0,5,0).
+            /// </summary>
+            public OpenTK.Vector3 Target
+            {
+                get {
+                    double pd = Math.Cos(this.yangle);
+                    var clo = (eye.X + this.eyeLength * pd * Math.Cos(this.xangle));
+                    var clo2 = (eye.Y + this.eyeLength * Math.Sin(this.yangle));
+                    var clo3 = (eye.Z + this.eyeLength * pd * Math.Sin(this.xangle));
+                    return new OpenTK.Vector3((float)clo, (float)clo2, (float)clo3);
+                }
+            }
+
+            /// <summary>
+            /// Moves the eye in the camera's turned frame. z goes along (cos xangle, 0, sin
+            /// xangle), which is the horizontal direction of Target. x goes along (sin xangle, 0,
+            /// -cos xangle), and y is world up. For example, at xangle 0, z=1 moves +X and x=1
+            /// moves −Z. yangle is ignored.
+            /// </summary>
+            public void Transelt(double x, double y, double z)
+            {
+                double sinx = Math.Sin(this.xangle);
+                double cosx = Math.Cos(this.xangle);
+                double nx, ny, nz;
+                OpenTK.Vector3 vp = this.eye;
+                nx = vp.X + x * sinx + z * cosx;
+                vp = this.eye;
+                ny = vp.Y + y;
+                vp = this.eye;
+                nz = vp.Z + z * sinx - x * cosx;
+                Microsoft.FSharp.Core.FSharpFunc<double,Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>> hf;
+                var angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("angle:%f, sinx:%f, cosx:%f");
+                hf = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
+                    Console.Out, angle_);
+                // Prints the angle, its sine and its cosine, then the new position, before the eye
+                // is replaced.
+                FSharpFunc<double, double>.InvokeFast<double, Unit>(new AngleLog1(hf), this.xangle, sinx, cosx);
+                angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("x:%f, y:%f, z:%f");
+                hf = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
+                    Console.Out, angle_);
+                FSharpFunc<double, double>.InvokeFast<double, Unit>(new PositionLog1(hf), nx, ny, nz);
+                eye = new OpenTK.Vector3((float) nx, (float) ny, (float) nz);
+
+            }
+
+            public void UpAndDown(double y)
+            {
+                Camera camera = this;
+                double r1 = y;
+                // Goes through the YAngle setter, so a result above π resets the angle to 0.
+                double r0 = this.yangle + r1;
+                camera.YAngle = r0;
+            }
+
+            public void RightAndLeft(double x)
+            {
+                Camera camera = this;
+                double r1 = x;
+                // Goes through the XAngle setter, so the result is wrapped and printed.
+                double r0 = this.xangle + r1;
+                camera.XAngle = r0;
+            }
+
+            public void Rotate(double x, double y)
+            {
+                Camera camera_ = this;
+                // Both new angles are taken from the values before either setter runs. The setters
+                // do not depend on each other, so the order of the two assignments does not
+                // matter.
+                var xangle_ = xangle + x;
+                var yangle_ = yangle + y;
+                camera_.YAngle = yangle_;
+                camera_.XAngle = xangle_;
+            }
+        }
+
+        [Serializable]
+        internal class AngleLog3 : FSharpFunc<double, Unit>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, Unit> clo3;
+
+            internal AngleLog3(FSharpFunc<double, Unit> clo3)
+            {
+                this.clo3 = clo3;
+            }
+
+            public override Unit Invoke(double arg30)
+            {
+                return this.clo3.Invoke(arg30);
+            }
+        }
+
+        [Serializable]
+        internal class AngleLog2 : FSharpFunc<double,FSharpFunc<double,Unit>>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, Unit>> clo2;
+
+            internal AngleLog2(FSharpFunc<double, FSharpFunc<double, Unit>> clo2)
+            {
+                this.clo2 = clo2;
+            }
+            public override FSharpFunc<double, Unit> Invoke(double arg20)
+            {
+                var clo3 = this.clo2.Invoke(arg20);
+                return new AngleLog3(clo3);
+            }
+        }
+
+        /// <summary>
+        /// Passes the first argument to the wrapped curried printer and wraps the result in
+        /// AngleLog2. AngleLog2 then wraps its result in AngleLog3, and the third argument triggers
+        /// the print.
+        /// </summary>
+        [Serializable]
+        internal class AngleLog1 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double,Unit>>>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1;
+
+            internal AngleLog1(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1)
+            {
+                this.clo1 = clo1;
+            }
+
+            public override FSharpFunc<double, FSharpFunc<double, Unit>> Invoke(double arg10)
+            {
+                var clo2 = this.clo1.Invoke(arg10);
+                return new AngleLog2(clo2);
+            }
+        }
+
+        [Serializable]
+        internal class PositionLog3 : FSharpFunc<double, Unit>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, Unit> clo3;
+
+            internal PositionLog3(FSharpFunc<double, Unit> clo3)
+            {
+                this.clo3 = clo3;
+            }
+
+            public override Unit Invoke(double arg30)
+            {
+                var clo3 = this.clo3;
+                return clo3.Invoke(arg30);
+            }
+        }
+
+        [Serializable]
+        internal class PositionLog2 : FSharpFunc<double, FSharpFunc<double, Unit>>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, Unit>> clo2;
+
+            internal PositionLog2(FSharpFunc<double, FSharpFunc<double, Unit>> clo2) {
+                this.clo2 = clo2;
+            }
+
+            public override FSharpFunc<double, Unit> Invoke(double arg20)
+            {
+                var clo3 = this.clo2.Invoke(arg20);
+                return new PositionLog3(clo3);
+            }
+        }
+
+        /// <summary>
+        /// Same three-step forwarding as AngleLog1, used for the position line.
+        /// </summary>
+        [Serializable]
+        internal class PositionLog1 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double,Unit>>>
+        {
+            [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1;
+
+            internal PositionLog1(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1)
+            {
+                this.clo1 = clo1;
+            }
+
+            public override FSharpFunc<double, FSharpFunc<double, Unit>> Invoke(double arg10)
+            {
+                var clo2 = this.clo1.Invoke(arg10);
+                return new PositionLog2(clo2);
+            }
+        }
+    }
+}

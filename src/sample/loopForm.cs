@@ -1,0 +1,247 @@
+using Microsoft.FSharp.Core;
+using OpenTK;
+using OpenTK.Graphics.OpenGL;
+using Shape;
+using System;
+using System.Windows.Forms;
+
+namespace sample
+{
+    [Serializable]
+    public class loopForm : Form
+    {
+        internal Camera caram;
+        internal float offest;
+        internal double offestd;
+        internal OpenTK.GLControl glControl;
+        internal Cube cubeEnter;
+        internal Cube cubeParlor;
+        internal Cube cubeBalcony1;
+        internal Cube cubeBalcony2;
+        internal Cube cubeBalcony3;
+        internal Cube cubeKitchen;
+        internal Cube cubeBathroom;
+        internal Cube cubeGallery;
+        internal Cube cubeMasterBedroom;
+        internal Cube cubeSecondbedroom;
+        internal Cube cubeWall1;
+        internal Cube cubeWall2;
+        internal Cube cubeWall3;
+        internal Cube cubeWall4;
+        internal Cube cubeWall5;
+        internal Cube cubeWall6;
+        internal Cube cubeBathroom1;
+        internal Cube cubeBathroom2;
+        internal Cube cubeFence1;
+        internal Cube cubeFence2;
+        internal Cube cubeFence3;
+        internal Cube cubeFence4;
+        internal Cube cubeWall7;
+        internal Cube cubeWall8;
+        internal Cube cubePillar;
+        internal Cube cubePillar2;
+        internal Vector2 oldMouseLocation;
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            GL.ClearColor(System.Drawing.Color.MidnightBlue);
+            Application.Idle += (sender, args) => this.AIdle(args);
+            // Counter-clockwise faces are front faces, and back faces are culled.
+            GL.FrontFace(FrontFaceDirection.Ccw);
+            GL.Enable(EnableCap.PointSmooth);
+            GL.Enable(EnableCap.CullFace);
+            GL.CullFace(CullFaceMode.Back);
+            GL.PolygonMode(MaterialFace.Front, PolygonMode.Fill);
+            GL.PolygonMode(MaterialFace.Back, PolygonMode.Line);
+        }
+
+        public void resize(EventArgs e)
+        {
+            GL.Viewport(0, 0, this.glControl.ClientSize.Width, this.glControl.ClientSize.Height);
+            // A 90° field of view with depth from 0.1 to 30 units. A zero client height makes the
+            // aspect ratio infinite or NaN, so the projection is unusable until the next resize.
+            Matrix4 projection = Matrix4.CreatePerspectiveFieldOfView((float)Math.PI / 2f, (float)this.glControl.ClientSize.Width / (float)this.glControl.ClientSize.Height, 0.1f, 30f);
+            GL.MatrixMode(MatrixMode.Projection);
+            GL.LoadMatrix(ref projection);
+        }
+
+        public void paint(PaintEventArgs e)
+        {
+            this.Render.Invoke((Unit)null);
+        }
+
+        public void AIdle(EventArgs e)
+        {
+            // Renders back to back while no window messages are waiting, so frames run
+            // continuously rather than only on paint.
+            while (this.glControl.IsIdle)
+                this.Render.Invoke((Unit)null);
+        }
+
+        public void MouseDownv(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+            {
+                // Vector2.Zero means "no previous point", so a press exactly at pixel (0,0)
+                // records a start point instead of turning the camera.
+                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector2>(this.oldMouseLocation, Vector2.Zero))
+                {
+                    this.oldMouseLocation = new Vector2((float)e.X, (float)e.Y);
+                }
+                else
+                {
+                    float num1 = (float)e.X - this.oldMouseLocation.X;
+                    float num2 = (float)e.Y - this.oldMouseLocation.Y;
+                    // The pixel delta is scaled by offest * 0.1, and y is negated so dragging up
+                    // turns upward. With offest = 1, a 10-pixel drag turns by 1.
+                    this.caram.Rotate(num1 * this.offest * 0.1f, num2 * this.offest * -0.1f);
+                }
+            }
+            // The point is stored even for other buttons, so the next right press measures from
+            // wherever the last press of any button was.
+            this.oldMouseLocation = new Vector2((float)e.X, (float)e.Y);
+        }
+
+        public void KeyDown(KeyEventArgs e)
+        {
+            Keys keyCode = e.KeyCode;
+            switch (keyCode)
+            {
+                // A moves along +x and D along -x by offestd per key press; W and S do the same
+                // along z.
+                case Keys.A:
+                    this.caram.Transelt((1.0 * this.offestd), 0, 0);
+                    break;
+                case Keys.D:
+                    this.caram.Transelt((-1.0 * this.offestd), 0, 0);
+                    break;
+                case Keys.S:
+                    this.caram.Transelt(0, 0, (-1.0 * this.offestd));
+                    break;
+                case Keys.W:
+                    this.caram.Transelt(0, 0, (1.0 * this.offestd));
+                    break;
+            }
+        }
+
+        [System.Runtime.CompilerServices.IndexerName("UIValue")]
+        public float this[TextBox text]
+        {
+            get
+            {
+                float result = 0.0f;
+                // When the text does not parse, the result is 0, and parsing follows the current
+                // culture.
+                float.TryParse(text.Text, out result);
+                return result;
+            }
+            set
+            {
+                text.Text = value.ToString();
+            }
+        }
+
+        public FSharpFunc<Unit, Unit> Render
+        {
+            // Reading this property draws and presents a whole frame; the function it returns does
+            // nothing. Every access, even one meant only to fetch the function, costs a full
+            // redraw.
+            get
+            {
+                loopForm loopForm = this;
+                GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
+                loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
+                loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
+                loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
+                loopForm.DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
+                loopForm.DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
+                loopForm.DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
+                loopForm.DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
+                loopForm.DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
+                loopForm.DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
+                loopForm.DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
+                loopForm.DrawCube(this.cubeWall1, Vector3.Zero);
+                loopForm.DrawCube(this.cubeWall2, new Vector3(1.5f, 0.0f, 0.0f));
+                loopForm.DrawCube(this.cubeWall3, new Vector3(1.5f, 0.0f, 0.0f));
+                loopForm.DrawCube(this.cubeWall4, new Vector3(6f, 0.0f, 0.0f));
+                loopForm.DrawCube(this.cubeWall5, new Vector3(6f, 0.0f, 1.8f));
+                // One wall cube is placed at three positions, so changing its size moves all three
+                // walls.
+                loopForm.DrawCube(this.cubeWall6, new Vector3(9f, 0.0f, 1.8f));
+                loopForm.DrawCube(this.cubeWall6, new Vector3(7.5f, 0.0f, 5.1f));
+                loopForm.DrawCube(this.cubeWall6, new Vector3(3.9f, 0.0f, 5.1f));
+                loopForm.DrawCube(this.cubeWall7, new Vector3(3.9f, 0.0f, 9f));
+                loopForm.DrawCube(this.cubeWall8, new Vector3(6f, 0.0f, 9f));
+                // The same bathroom-part cube is drawn at two positions.
+                loopForm.DrawCube(this.cubeBathroom1, new Vector3(3.9f, 0.0f, 1.8f));
+                loopForm.DrawCube(this.cubeBathroom2, new Vector3(3.9f, 0.0f, 1.8f));
+                loopForm.DrawCube(this.cubeBathroom2, new Vector3(6f, 0.0f, 1.8f));
+                loopForm.DrawCube(this.cubeFence1, 0.0f, 1f, 8.1f);
+                loopForm.DrawCube(this.cubeFence2, 0.0f, 1f, 10f);
+                loopForm.DrawCube(this.cubeFence3, 2.3f, 1f, 10f);
+                loopForm.DrawCube(this.cubeFence4, 2.3f, 1f, 12.1f);
+                loopForm.DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 12f));
+                loopForm.DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 9.9f));
+                loopForm.DrawCube(this.cubePillar2, new Vector3(0.0f, 0.0f, 9.9f));
+                // The second storey reuses the ground-floor room cubes lifted 3 units in y. Only
+                // the rooms are repeated; walls, fences and pillars exist on the ground floor
+                // only. Push/Pop keeps the lift out of the camera matrix loaded below.
+                GL.PushMatrix();
+                GL.Translate(0.0f, 3f, 0.0f);
+                loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
+                loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
+                loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
+                loopForm.DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
+                loopForm.DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
+                loopForm.DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
+                loopForm.DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
+                loopForm.DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
+                loopForm.DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
+                loopForm.DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
+                GL.PopMatrix();
+                // The view matrix is loaded only after this frame's cubes are drawn, so each frame
+                // is drawn with the view set at the end of the previous one, and camera moves show
+                // up one frame late.
+                Matrix4 matrix4 = Matrix4.LookAt(this.caram.eye, this.caram.Target, Vector3.UnitY);
+                GL.MatrixMode(MatrixMode.Modelview);
+                GL.LoadMatrix(ref matrix4);
+                this.glControl.SwapBuffers();
+                return FSharpFunc<Unit, Unit>.FromConverter(unit => null);
+            }
+        }
+
+        public void DrawCube(Cube cube, Vector3 pos)
+        {
+            loopForm loopForm = this;
+            loopForm.DrawCube(cube, pos, cube.Index);
+        }
+
+        public void DrawCube(Cube cube, float x, float y, float z)
+        {
+            loopForm loopForm = this;
+            loopForm.DrawCube(cube, new Vector3(x, y, z), cube.Index);
+        }
+
+        public void DrawCube(Cube cube, float x, float y, float z, int ind)
+        {
+            loopForm loopForm = this;
+            loopForm.DrawCube(cube, new Vector3(x, y, z), ind);
+        }
+
+        /// <summary>
+        /// Sets cube.Index and leaves it set. The overloads without an index pass the cube's
+        /// current Index, so a later plain call keeps whatever index was set last.
+        /// </summary>
+        public void DrawCube(Cube cube, Vector3 pos, int ind)
+        {
+            // Push/Pop confines the translation to this one cube, so positions are absolute and do
+            // not add up across calls.
+            GL.PushMatrix();
+            cube.Index = ind;
+            GL.Translate(pos);
+            cube.Draw();
+            GL.PopMatrix();
+        }
+    }
+}

@@ -74,8 +74,7 @@ namespace Home
             spriteBatch.DrawString(textFont, "MelodyMaker 'Passion'", new Vector2(45, 85), Color.Black);
             spriteBatch.DrawString(textFont, "/people/MelodyMaker/sounds/571550/", new Vector2(45, 105), Color.Black);
             spriteBatch.DrawString(textFont, "LoopCrafter 'Vintage-Electro-Pop-Loop'", new Vector2(45, 130), Color.Black);
-            // This line uses x = 50 while its neighbours use 45.
-            spriteBatch.DrawString(textFont, "/people/LoopCrafter/sounds/384468/", new Vector2(50, 150), Color.Black);
+            spriteBatch.DrawString(textFont, "/people/LoopCrafter/sounds/384468/", new Vector2(45, 150), Color.Black);
 
             spriteBatch.DrawString(textFont, "Sounds from freesound.org by:", new Vector2(45, 190), Color.Black);
             spriteBatch.DrawString(textFont, "PopSounder 'Balloon Pop' Changed .flac into .wav", new Vector2(45, 215), Color.Black);

@@ -235,10 +235,10 @@ namespace Home
                     }
                     m++;
                 }
-                // Indexes were gathered in ascending order, and each RemoveAt shifts later items
-                // left, so when two or more entities are removed in one update the later indexes
-                // no longer point at the disabled ones.
-                for (int i = 0; i < toRemove.Count; i++)
+                // Indexes were gathered in ascending order, so they are removed from the last one
+                // down: each RemoveAt shifts only later items, and the earlier indexes still point
+                // at the disabled ones.
+                for (int i = toRemove.Count - 1; i >= 0; i--)
                 {
                     entities.RemoveAt(toRemove[i]);
                 }

@@ -1,7 +1,7 @@
 using Microsoft.FSharp.Core;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
-using Shape;
+using static sample.Shape;
 using System;
 using System.Windows.Forms;
 
@@ -41,6 +41,69 @@ namespace sample
         internal Cube cubePillar;
         internal Cube cubePillar2;
         internal Vector2 oldMouseLocation;
+
+        public loopForm()
+        {
+            this.ClientSize = new System.Drawing.Size(800, 600);
+            this.glControl = new OpenTK.GLControl { Dock = DockStyle.Fill };
+            this.glControl.Resize += (sender, args) => this.resize(args);
+            this.glControl.Paint += (sender, args) => this.paint(args);
+            this.glControl.MouseDown += (sender, args) => this.MouseDownv(args);
+            this.glControl.KeyDown += (sender, args) => this.KeyDown(args);
+            this.Controls.Add(this.glControl);
+            // South of the house, above the ground floor's roof line, looking north along +z and
+            // down at it.
+            this.caram = new Camera { Eye = new Vector3(4.5f, 8f, -6f), EyeLength = 1.0, XAngle = Math.PI / 2, YAngle = -0.5 };
+            this.offest = 0.1f;
+            this.offestd = 0.5;
+            // Rooms are one storey (3) high and run from their corner in Render to the next room's;
+            // balconies are floor slabs. Walls are 0.1 thick, fences are rails 1 above the ground,
+            // pillars carry the balconies above.
+            this.cubeEnter = Box(1.5f, 3f, 1.8f);
+            this.cubeParlor = Box(3.9f, 3f, 6.3f);
+            this.cubeBalcony1 = Box(3.9f, 0.2f, 1.9f);
+            this.cubeBalcony2 = Box(1.6f, 0.2f, 2.1f);
+            this.cubeBalcony3 = Box(3.6f, 0.2f, 1.2f);
+            this.cubeKitchen = Box(4.5f, 3f, 1.8f);
+            this.cubeBathroom = Box(2.1f, 3f, 2.1f);
+            this.cubeGallery = Box(2.1f, 3f, 1.2f);
+            this.cubeMasterBedroom = Box(3.6f, 3f, 3.9f);
+            this.cubeSecondbedroom = Box(3f, 3f, 3.3f);
+            this.cubeWall1 = Box(1.5f, 3f, 0.1f);
+            this.cubeWall2 = Box(0.1f, 3f, 1.8f);
+            this.cubeWall3 = Box(4.5f, 3f, 0.1f);
+            this.cubeWall4 = Box(0.1f, 3f, 1.8f);
+            this.cubeWall5 = Box(3f, 3f, 0.1f);
+            this.cubeWall6 = Box(0.1f, 3f, 3.9f);
+            this.cubeWall7 = Box(2.1f, 3f, 0.1f);
+            this.cubeWall8 = Box(1.5f, 3f, 0.1f);
+            this.cubeBathroom1 = Box(2.1f, 3f, 0.1f);
+            this.cubeBathroom2 = Box(0.1f, 3f, 2.1f);
+            this.cubeFence1 = Box(0.1f, 0.2f, 1.9f);
+            this.cubeFence2 = Box(2.3f, 0.2f, 0.1f);
+            this.cubeFence3 = Box(0.1f, 0.2f, 2.1f);
+            this.cubeFence4 = Box(1.6f, 0.2f, 0.1f);
+            this.cubePillar = Box(0.1f, 3f, 0.1f);
+            this.cubePillar2 = Box(0.1f, 3f, 0.1f);
+        }
+
+        /// <summary>
+        /// A cube of the given size with its corners centred on its origin, in the order that
+        /// Cube.Draw reads them, so that its translation by corner 0 puts its lowest corner where
+        /// Render places it.
+        /// </summary>
+        private static Cube Box(float x, float y, float z)
+        {
+            float a = x / 2f, b = y / 2f, c = z / 2f;
+            return new Cube
+            {
+                v8 = new[]
+                {
+                    new Vector3(a, b, c), new Vector3(-a, b, c), new Vector3(-a, -b, c), new Vector3(a, -b, c),
+                    new Vector3(a, b, -c), new Vector3(-a, b, -c), new Vector3(-a, -b, -c), new Vector3(a, -b, -c),
+                }
+            };
+        }
 
         protected override void OnLoad(EventArgs e)
         {

@@ -57,9 +57,12 @@ namespace sample
 
             public bool Equals(T2N3V3 obj) {
                 ref T2N3V3 other = ref obj;
-                // The ER comparison treats NaN components as equal to themselves. This keeps
-                // Equals reflexive for use as a dictionary key.
-                return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector2>(TexCoord, other.TexCoord) ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector3>(Normal, other.Normal) ? LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<OpenTK.Vector3>(Position, other.Position) : false : false;
+                // float.Equals treats NaN components as equal to themselves, where the vectors' own
+                // Equals, which the ER comparison calls, does not. This keeps Equals reflexive for
+                // use as a dictionary key.
+                return TexCoord.X.Equals(other.TexCoord.X) && TexCoord.Y.Equals(other.TexCoord.Y)
+                    && Normal.X.Equals(other.Normal.X) && Normal.Y.Equals(other.Normal.Y) && Normal.Z.Equals(other.Normal.Z)
+                    && Position.X.Equals(other.Position.X) && Position.Y.Equals(other.Position.Y) && Position.Z.Equals(other.Position.Z);
             }
 
             public override bool Equals(object obj) {

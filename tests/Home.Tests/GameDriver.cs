@@ -78,7 +78,7 @@ namespace Home.Tests
             string file = Path.Combine(d.Dir, "highscore.txt");
             File.Delete(file);
             if (storedHighscore != null) File.WriteAllText(file, storedHighscore);
-            Xdo("mousemove --sync 590 790 sleep 0.2");
+            Xdo("mousemove 590 790 sleep 0.2");
             d.On(g =>
             {
                 Set(g, "gameState", "menu");
@@ -93,10 +93,7 @@ namespace Home.Tests
             return d;
         }
 
-        /// <summary>
-        /// Starts the built game as a player does, in a fresh working directory, and returns its
-        /// process with its window's top left corner.
-        /// </summary>
+        /// <summary>Starts the built game as a player does, and returns its process and window.</summary>
         public static (Process, Window) StartProcess()
         {
             var p = Process.Start(new ProcessStartInfo("dotnet", "Home.dll")
@@ -106,8 +103,6 @@ namespace Home.Tests
             });
             return (p, new Window(p.Id));
         }
-
-        public Home Game => game;
 
         /// <summary>Runs f on the game thread after the next Update and returns its result.</summary>
         public T On<T>(Func<Home, T> f)
@@ -162,7 +157,6 @@ namespace Home.Tests
         public void Click(int x, int y, bool release = true) => window.Click(x, y, release ? "mouseup 1 sleep 0.2" : "");
 
         public void Key(string key, bool release = true) => window.Key(key, release);
-    
     }
 
     /// <summary>
@@ -188,7 +182,7 @@ namespace Home.Tests
             return p.StandardOutput.ReadToEnd();
         }
 
-        public void Click(int x, int y, string then) => GameDriver.Xdo($"mousemove --sync {this.x + x} {this.y + y} sleep 0.2 mousedown 1 sleep 0.2 {then}");
+        public void Click(int x, int y, string then) => GameDriver.Xdo($"mousemove {this.x + x} {this.y + y} sleep 0.2 mousedown 1 sleep 0.2 {then}");
 
         public void Key(string key, bool release = true) =>
             GameDriver.Xdo($"windowfocus --sync {id} keydown {key} " + (release ? $"sleep 0.2 keyup {key} sleep 0.2" : ""));

@@ -13,7 +13,6 @@ namespace OpenTK
     public class GLControl : Control
     {
         private IntPtr display;
-        private IWindowInfo window;
         private GraphicsContext context;
 
         public GLControl()
@@ -30,7 +29,7 @@ namespace OpenTK
             var x11 = Type.GetType("System.Windows.Forms.XplatUIX11, System.Windows.Forms", true);
             object Field(string name) => x11.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
             display = (IntPtr)Field("DisplayHandle");
-            window = Utilities.CreateX11WindowInfo(display, (int)Field("ScreenNo"), Handle, (IntPtr)Field("RootWindow"), IntPtr.Zero);
+            IWindowInfo window = Utilities.CreateX11WindowInfo(display, (int)Field("ScreenNo"), Handle, (IntPtr)Field("RootWindow"), IntPtr.Zero);
             context = new GraphicsContext(GraphicsMode.Default, window);
             context.MakeCurrent(window);
             context.LoadAll();

@@ -26,15 +26,15 @@ namespace sample.Tests
             {
                 var inside = form.glControl.PointToScreen(new System.Drawing.Point(10, 10));
                 new Thread(() =>
-            {
-                try
                 {
-                    Xdo($"mousemove {inside.X} {inside.Y}");
-                    drive(form);
-                }
-                catch (Exception x) { failure = x; }
-                finally { On(form, () => { form.Close(); return 0; }); }
-            }).Start();
+                    try
+                    {
+                        Xdo($"mousemove {inside.X} {inside.Y}");
+                        drive(form);
+                    }
+                    catch (Exception x) { failure = x; }
+                    finally { On(form, () => { form.Close(); return 0; }); }
+                }).Start();
             };
             Application.Run(form);
             if (failure != null) throw new Exception("the drive failed", failure);

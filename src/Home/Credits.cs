@@ -19,6 +19,7 @@ namespace Home
         private Button returnToMenuButton;
 
         private SpriteFont textFont;
+        private Texture2D texture;
 
         private int WINDOW_WIDTH;
         private int WINDOW_HEIGHT;
@@ -59,10 +60,12 @@ namespace Home
         {
             spriteBatch.Draw(menuBackground, new Rectangle(0, 0, this.WINDOW_WIDTH, this.WINDOW_HEIGHT), Color.White);
 
-            // A new 1x1 white texture is built every frame to tint the panel. It is never
-            // disposed.
-            Texture2D texture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            texture.SetData(new[] { Color.White });
+            // The 1x1 white texture that tints the panel is built on the first frame only.
+            if (texture == null)
+            {
+                texture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
+                texture.SetData(new[] { Color.White });
+            }
             
             // Scaling Color.White by 0.8 gives the panel 80% opacity.
             spriteBatch.Draw(texture, new Rectangle(40, 50, 520, 600), Color.White * 0.8f);

@@ -26,6 +26,7 @@ namespace Home
         private Button returnToMenuButton;
 
         private SpriteFont scoreFont;
+        private Texture2D texture;
 
         private SoundEffect buttonClick;
 
@@ -71,9 +72,12 @@ namespace Home
         {
             spriteBatch.Draw(menuBackground, new Rectangle(0, 0, this.WINDOW_WIDTH, this.WINDOW_HEIGHT), Color.White);
 
-            // Allocates a new texture every frame, the same as Credits.
-            Texture2D texture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            texture.SetData(new[] { Color.White });
+            // Builds the panel's texture on the first frame only, the same as Credits.
+            if (texture == null)
+            {
+                texture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
+                texture.SetData(new[] { Color.White });
+            }
             spriteBatch.Draw(texture, new Rectangle(100, 200, 400, 450), Color.White * TRANSPARENT);
 
             // Centred by subtracting half the measured text width from the window centre.

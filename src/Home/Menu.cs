@@ -22,6 +22,7 @@ namespace Home
         private Button switchToCreditsButton;
         private Button exitButton;
         private Texture2D menuBackground;
+        private Texture2D rectTexture;
         private int WINDOW_WIDTH, WINDOW_HEIGHT;
         private bool switchToPlayBool;
         private bool switchToHighscoreBool;
@@ -101,9 +102,12 @@ namespace Home
             spriteBatch.DrawString(titleFont, "HOME", new Vector2(150, 50), Color.Yellow);
 
             // A 1x1 white texture, tinted by Color.White * 0.3, is scaled into a translucent
-            // panel. It is created anew on every Draw call.
-            Texture2D rectTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            rectTexture.SetData(new[] { Color.White });
+            // panel. It is created on the first Draw call and kept.
+            if (rectTexture == null)
+            {
+                rectTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
+                rectTexture.SetData(new[] { Color.White });
+            }
             spriteBatch.Draw(rectTexture, new Rectangle(100, 200, 400, 450), Color.White * TRANSPARENT);
 
             switchToPlayButton.Draw(gameTime, spriteBatch);

@@ -26,6 +26,7 @@ namespace Home
         private Texture2D platformTexture;
         private Texture2D startPlatformTexture;
         private Texture2D spikeTexture;
+        private Texture2D rectTexture;
         private Texture2D pauseButtonTexture;
         private Texture2D pauseButtonTextureHovered;
         private Texture2D continueButtonTexture;
@@ -260,9 +261,12 @@ namespace Home
 
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            // Translucent overlay texture, created again on every frame.
-            Texture2D rectTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-            rectTexture.SetData(new[] { Color.White });
+            // Translucent overlay texture, created on the first frame and kept.
+            if (rectTexture == null)
+            {
+                rectTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
+                rectTexture.SetData(new[] { Color.White });
+            }
 
             player.Draw(gameTime, spriteBatch);
 

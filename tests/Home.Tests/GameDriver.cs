@@ -148,6 +148,18 @@ namespace Home.Tests
             });
         }
 
+        /// <summary>
+        /// Asserts that ten frames of the current screen leave no more graphics resources on the
+        /// device than there were before them.
+        /// </summary>
+        public void AssertFramesMakeNoResources()
+        {
+            int Resources() => On(g => Get<System.Collections.Generic.List<WeakReference>>(g.GraphicsDevice, "_resources").Count);
+            int before = Resources();
+            for (int i = 0; i < 10; i++) Until(g => true);
+            Assert.True(Resources() <= before, "the frames made graphics resources");
+        }
+
         public static void Xdo(string args)
         {
             using var p = Process.Start("xdotool", args);

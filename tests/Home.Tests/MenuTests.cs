@@ -15,6 +15,7 @@ namespace Home.Tests
             Assert.Equal((600, 800), d.On(g => (g.GraphicsDevice.PresentationParameters.BackBufferWidth, g.GraphicsDevice.PresentationParameters.BackBufferHeight)));
             Assert.Equal(MediaState.Playing, d.On(g => MediaPlayer.State));
             Assert.Same(d.Get<Song>("menu.calmMusic"), d.On(g => MediaPlayer.Queue.ActiveSong));
+            d.AssertFramesMakeNoResources();
         }
 
         [Fact]
@@ -50,6 +51,7 @@ namespace Home.Tests
             d.Click(300, 375);
             Assert.Equal("highscore", d.Get<string>("gameState"));
             Assert.Equal("no_highscore", d.Get<string>("highscore.highscore"));
+            d.AssertFramesMakeNoResources();
             d.Click(300, 580);
             Assert.Equal("menu", d.Get<string>("gameState"));
             File.WriteAllText(Path.Combine(d.Dir, "highscore.txt"), "77");
@@ -63,7 +65,7 @@ namespace Home.Tests
             var d = Fresh();
             d.Click(300, 475);
             Assert.Equal("credits", d.Get<string>("gameState"));
-            d.Until(g => true);
+            d.AssertFramesMakeNoResources();
             d.Click(300, 600);
             Assert.Equal("menu", d.Get<string>("gameState"));
         }

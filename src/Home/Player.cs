@@ -51,10 +51,11 @@ namespace Home
             if (isOnPlatform)
             {
                 // The player has walked off once fully left of the platform or past its right
-                // edge.
+                // edge. It is then in the air as after a jump, so no jump fires until it lands.
                 if (x < platform.GetX() - w || x > platform.GetX() + platform.GetWidth())
                 {
                     isOnPlatform = false;
+                    isJumping = true;
                 }
                 else
                 {

@@ -161,6 +161,30 @@ namespace Home.Tests
         }
 
         [Fact]
+        public void WalkingOffAPlatformLeavesNoJumpUntilTheLanding()
+        {
+            var d = Fresh();
+            d.Click(300, 275);
+            d.Until(g => Pl(g).GetIsOnPlatform());
+            var platform = d.On(g =>
+            {
+                var p = Entities(g)[4];
+                Pl(g).SetIsOnPlatform(false);
+                Pl(g).SetX(p.GetX());
+                Pl(g).SetY(p.GetY() - 40);
+                return p;
+            });
+            d.Until(g => Pl(g).GetIsOnPlatform() && Get<Entity>(Pl(g), "platform") == platform);
+            d.Key("a", release: false);
+            d.Until(g => !Pl(g).GetIsOnPlatform());
+            bool rose = false;
+            d.Key("w", release: false);
+            d.Until(g => { rose |= Get<double>(Pl(g), "velocity_y") < 0; return Pl(g).GetIsOnPlatform() || P(g).GetGameOver(); });
+            Xdo("keyup a+w sleep 0.2");
+            Assert.False(rose);
+        }
+
+        [Fact]
         public void LandingOnASpikeEndsTheRoundWithoutBeatingAnEqualScore()
         {
             var d = Fresh("0");

@@ -25,9 +25,9 @@ namespace Home
                 // spike. A null spikeTexture always leaves spike unset.
                 if (random.Next(0, 101) <= 20 && spikeEnabled)
                 {
-                    // Centres the spike horizontally and puts it one platform height above the
-                    // platform's y.
-                    this.spike = new Spike(x + w / 2 - spikeTexture.Width / 2, y - h, spikeTexture.Width, spikeTexture.Height, spikeTexture);
+                    // Centres the spike horizontally and puts it one spike height above the
+                    // platform's y, so it rests on the top edge.
+                    this.spike = new Spike(x + w / 2 - spikeTexture.Width / 2, y - spikeTexture.Height, spikeTexture.Width, spikeTexture.Height, spikeTexture);
                 }
                 else
                 {

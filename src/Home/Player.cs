@@ -33,6 +33,7 @@ namespace Home
         private KeyboardState previousState;
         private const double SPEED = 0.3;
         private Entity platform;
+        private Color color;
 
         private SoundEffect jumpSound;
 
@@ -41,6 +42,7 @@ namespace Home
             this.WINDOW_WIDTH = windowWidth;
             this.WINDOW_HEIGHT = windowHeight;
             this.jumpSound = jumpSound;
+            this.color = color;
         }
 
         public override void Update(GameTime gameTime)
@@ -180,7 +182,7 @@ namespace Home
 
         public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(texture, new Rectangle(x, y, w, h), Color.White);
+            spriteBatch.Draw(texture, new Rectangle(x, y, w, h), color);
             base.Draw(gameTime, spriteBatch);
         }
 

@@ -189,8 +189,12 @@ namespace sample
                 }
 
                 OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.VertexArray);
-                OpenTK.Graphics.OpenGL.GL.EnableClientState(OpenTK.Graphics.OpenGL.ArrayCap.NormalArray);
+                // The cube has no normal array: the per-face Normal3 calls below give the normals.
+                OpenTK.Graphics.OpenGL.GL.DisableClientState(OpenTK.Graphics.OpenGL.ArrayCap.NormalArray);
                 OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, this.vi);
+                // The face index lists below are client arrays, so no element buffer, such as the
+                // one a sphere leaves bound, may be bound while they are drawn.
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ElementArrayBuffer, 0);
                 OpenTK.Graphics.OpenGL.GL.VertexPointer(3, OpenTK.Graphics.OpenGL.VertexPointerType.Float, 0, IntPtr.Zero);
                 // The push and pop keep the translation to this cube, so later draws are not
                 // shifted.

@@ -110,6 +110,8 @@ namespace sample
             base.OnLoad(e);
             GL.ClearColor(System.Drawing.Color.MidnightBlue);
             Application.Idle += (sender, args) => this.AIdle(args);
+            // Nearer faces hide farther ones, whatever order they are drawn in.
+            GL.Enable(EnableCap.DepthTest);
             // Counter-clockwise faces are front faces, and back faces are culled.
             GL.FrontFace(FrontFaceDirection.Ccw);
             GL.Enable(EnableCap.PointSmooth);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using OpenTK;
+using OpenTK.Graphics.OpenGL;
 using Xunit;
 using static sample.Shape;
 
@@ -67,8 +68,8 @@ namespace sample.Tests
             }
         }
 
-        /// <summary>Whether the window shows something other than the clear colour at a point of the world.</summary>
-        static bool Drawn(loopForm form, Vector3 point)
+        /// <summary>The colour that the window shows at a point of the world.</summary>
+        static System.Drawing.Color Pixel(loopForm form, Vector3 point)
         {
             return On(form, () =>
             {
@@ -82,10 +83,13 @@ namespace sample.Tests
                 {
                     using (var screen = System.Drawing.Graphics.FromImage(pixel))
                         screen.CopyFromScreen(at, System.Drawing.Point.Empty, pixel.Size);
-                    return pixel.GetPixel(0, 0).ToArgb() != System.Drawing.Color.MidnightBlue.ToArgb();
+                    return pixel.GetPixel(0, 0);
                 }
             });
         }
+
+        /// <summary>Whether the window shows something other than the clear colour at a point of the world.</summary>
+        static bool Drawn(loopForm form, Vector3 point) => Pixel(form, point).ToArgb() != System.Drawing.Color.MidnightBlue.ToArgb();
 
         [Fact]
         public void WindowDrawsBothStoreysAndKeepsRedrawingWhileIdle()
@@ -105,6 +109,37 @@ namespace sample.Tests
                 On(form, () => { form.caram.XAngle = Math.PI; return 0; });
                 Thread.Sleep(500);
                 Assert.False(Drawn(form, form.caram.Target));
+            });
+        }
+
+        [Fact]
+        public void NearerFacesHideFartherOnesWithTheirOwnNormalsAndIndexLists()
+        {
+            Run(form =>
+            {
+                // West of the entrance, looking east at its west face; the kitchen, walls and
+                // rooms behind it are drawn after it.
+                On(form, () => { form.caram.Eye = new Vector3(-6f, 1.5f, 0.9f); form.caram.XAngle = 0; form.caram.YAngle = 0; return 0; });
+                Thread.Sleep(500);
+                var face = new Vector3(0f, 1.5f, 0.9f);
+                var unlit = Pixel(form, face);
+                Assert.Equal(On(form, () => form.cubeEnter.Color.ToArgb()), unlit.ToArgb());
+                // Lit from the eye, a face that its own normal turns to the eye is no darker.
+                On(form, () => { GL.Enable(EnableCap.Lighting); GL.Enable(EnableCap.Light0); GL.Enable(EnableCap.ColorMaterial); return 0; });
+                Thread.Sleep(500);
+                var lit = Pixel(form, face);
+                Assert.True(lit.R >= unlit.R && lit.G >= unlit.G && lit.B >= unlit.B, $"{lit} is darker than {unlit}");
+                // An element buffer left bound, as a sphere leaves its own, takes no cube's index lists.
+                On(form, () =>
+                {
+                    GL.Disable(EnableCap.Lighting);
+                    GL.GenBuffers(1, out int buffer);
+                    GL.BindBuffer(BufferTarget.ElementArrayBuffer, buffer);
+                    GL.BufferData(BufferTarget.ElementArrayBuffer, (IntPtr)4, new[] { 0 }, BufferUsageHint.StaticDraw);
+                    return 0;
+                });
+                Thread.Sleep(500);
+                Assert.Equal(unlit.ToArgb(), Pixel(form, face).ToArgb());
             });
         }
 

@@ -41,6 +41,7 @@ namespace sample
         internal Cube cubePillar;
         internal Cube cubePillar2;
         internal Vector2 oldMouseLocation;
+        private EventHandler idle;
 
         public loopForm()
         {
@@ -109,7 +110,8 @@ namespace sample
         {
             base.OnLoad(e);
             GL.ClearColor(System.Drawing.Color.MidnightBlue);
-            Application.Idle += (sender, args) => this.AIdle(args);
+            this.idle = (sender, args) => this.AIdle(args);
+            Application.Idle += this.idle;
             // Nearer faces hide farther ones, whatever order they are drawn in.
             GL.Enable(EnableCap.DepthTest);
             // Counter-clockwise faces are front faces, and back faces are culled.
@@ -119,6 +121,16 @@ namespace sample
             GL.CullFace(CullFaceMode.Back);
             GL.PolygonMode(MaterialFace.Front, PolygonMode.Fill);
             GL.PolygonMode(MaterialFace.Back, PolygonMode.Line);
+        }
+
+        /// <summary>
+        /// Application.Idle is static, so the closed form leaves it, or it would stay alive and
+        /// keep rendering.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            Application.Idle -= this.idle;
+            base.OnFormClosed(e);
         }
 
         public void resize(EventArgs e)
@@ -216,6 +228,12 @@ namespace sample
             {
                 loopForm loopForm = this;
                 GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
+                // The view matrix is loaded before this frame's cubes are drawn, so camera moves
+                // show in the same frame, and the cubes go on the modelview matrix even after a
+                // resize has left the projection matrix current.
+                Matrix4 matrix4 = Matrix4.LookAt(this.caram.eye, this.caram.Target, Vector3.UnitY);
+                GL.MatrixMode(MatrixMode.Modelview);
+                GL.LoadMatrix(ref matrix4);
                 loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
                 loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
                 loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
@@ -251,7 +269,7 @@ namespace sample
                 loopForm.DrawCube(this.cubePillar2, new Vector3(0.0f, 0.0f, 9.9f));
                 // The second storey reuses the ground-floor room cubes lifted 3 units in y. Only
                 // the rooms are repeated; walls, fences and pillars exist on the ground floor
-                // only. Push/Pop keeps the lift out of the camera matrix loaded below.
+                // only. Push/Pop keeps the lift out of the camera matrix.
                 GL.PushMatrix();
                 GL.Translate(0.0f, 3f, 0.0f);
                 loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
@@ -265,12 +283,6 @@ namespace sample
                 loopForm.DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
                 loopForm.DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
                 GL.PopMatrix();
-                // The view matrix is loaded only after this frame's cubes are drawn, so each frame
-                // is drawn with the view set at the end of the previous one, and camera moves show
-                // up one frame late.
-                Matrix4 matrix4 = Matrix4.LookAt(this.caram.eye, this.caram.Target, Vector3.UnitY);
-                GL.MatrixMode(MatrixMode.Modelview);
-                GL.LoadMatrix(ref matrix4);
                 this.glControl.SwapBuffers();
                 return FSharpFunc<Unit, Unit>.FromConverter(unit => null);
             }

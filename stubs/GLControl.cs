@@ -44,11 +44,8 @@ namespace OpenTK
             if (context != null) base.OnResize(e);
         }
 
-        /// <summary>
-        /// True while no window events wait on the display; never once the control is disposed,
-        /// since Application.Idle keeps the handlers of closed forms.
-        /// </summary>
-        public bool IsIdle => !IsDisposed && XPending(display) == 0;
+        /// <summary>True while no window events wait on the display.</summary>
+        public bool IsIdle => XPending(display) == 0;
 
         public void SwapBuffers() => context.SwapBuffers();
 

@@ -347,7 +347,7 @@ namespace sample
             /// -cos xangle), and y is world up. For example, at xangle 0, z=1 moves +X and x=1
             /// moves −Z. yangle is ignored.
             /// </summary>
-            public void Transelt(double x, double y, double z)
+            public void Translate(double x, double y, double z)
             {
                 double sinx = Math.Sin(this.xangle);
                 double cosx = Math.Cos(this.xangle);

@@ -10,9 +10,9 @@ namespace sample
     [Serializable]
     public class loopForm : Form
     {
-        internal Camera caram;
-        internal float offest;
-        internal double offestd;
+        internal Camera camera;
+        internal float turnScale;
+        internal double moveStep;
         internal OpenTK.GLControl glControl;
         internal Cube cubeEnter;
         internal Cube cubeParlor;
@@ -41,7 +41,7 @@ namespace sample
         internal Cube cubePillar;
         internal Cube cubePillar2;
         internal Vector2 oldMouseLocation;
-        private EventHandler idle;
+        private EventHandler idleHandler;
 
         public loopForm()
         {
@@ -49,14 +49,14 @@ namespace sample
             this.glControl = new OpenTK.GLControl { Dock = DockStyle.Fill };
             this.glControl.Resize += (sender, args) => this.resize(args);
             this.glControl.Paint += (sender, args) => this.paint(args);
-            this.glControl.MouseDown += (sender, args) => this.MouseDownv(args);
-            this.glControl.KeyDown += (sender, args) => this.KeyDown(args);
+            this.glControl.MouseDown += (sender, args) => this.mouseDown(args);
+            this.glControl.KeyDown += (sender, args) => this.keyDown(args);
             this.Controls.Add(this.glControl);
             // South of the house, above the ground floor's roof line, looking north along +z and
             // down at it.
-            this.caram = new Camera { Eye = new Vector3(4.5f, 8f, -6f), EyeLength = 1.0, XAngle = Math.PI / 2, YAngle = -0.5 };
-            this.offest = 0.1f;
-            this.offestd = 0.5;
+            this.camera = new Camera { Eye = new Vector3(4.5f, 8f, -6f), EyeLength = 1.0, XAngle = Math.PI / 2, YAngle = -0.5 };
+            this.turnScale = 0.1f;
+            this.moveStep = 0.5;
             // Rooms are one storey (3) high and run from their corner in Render to the next room's;
             // balconies are floor slabs. Walls are 0.1 thick, fences are rails 1 above the ground,
             // pillars carry the balconies above.
@@ -110,8 +110,8 @@ namespace sample
         {
             base.OnLoad(e);
             GL.ClearColor(System.Drawing.Color.MidnightBlue);
-            this.idle = (sender, args) => this.AIdle(args);
-            Application.Idle += this.idle;
+            this.idleHandler = (sender, args) => this.idle(args);
+            Application.Idle += this.idleHandler;
             // Nearer faces hide farther ones, whatever order they are drawn in.
             GL.Enable(EnableCap.DepthTest);
             // Counter-clockwise faces are front faces, and back faces are culled.
@@ -129,7 +129,7 @@ namespace sample
         /// </summary>
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            Application.Idle -= this.idle;
+            Application.Idle -= this.idleHandler;
             base.OnFormClosed(e);
         }
 
@@ -148,7 +148,7 @@ namespace sample
             this.Render.Invoke((Unit)null);
         }
 
-        public void AIdle(EventArgs e)
+        public void idle(EventArgs e)
         {
             // Renders back to back while no window messages are waiting, so frames run
             // continuously rather than only on paint.
@@ -156,7 +156,7 @@ namespace sample
                 this.Render.Invoke((Unit)null);
         }
 
-        public void MouseDownv(MouseEventArgs e)
+        public void mouseDown(MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
@@ -168,11 +168,11 @@ namespace sample
                 }
                 else
                 {
-                    float num1 = (float)e.X - this.oldMouseLocation.X;
-                    float num2 = (float)e.Y - this.oldMouseLocation.Y;
-                    // The pixel delta is scaled by offest * 0.1, and y is negated so dragging up
-                    // turns upward. With offest = 1, a 10-pixel drag turns by 1.
-                    this.caram.Rotate(num1 * this.offest * 0.1f, num2 * this.offest * -0.1f);
+                    float dx = (float)e.X - this.oldMouseLocation.X;
+                    float dy = (float)e.Y - this.oldMouseLocation.Y;
+                    // The pixel delta is scaled by turnScale * 0.1, and y is negated so dragging
+                    // up turns upward. With turnScale = 1, a 10-pixel drag turns by 1.
+                    this.camera.Rotate(dx * this.turnScale * 0.1f, dy * this.turnScale * -0.1f);
                 }
             }
             // The point is stored even for other buttons, so the next right press measures from
@@ -180,24 +180,24 @@ namespace sample
             this.oldMouseLocation = new Vector2((float)e.X, (float)e.Y);
         }
 
-        public void KeyDown(KeyEventArgs e)
+        public void keyDown(KeyEventArgs e)
         {
             Keys keyCode = e.KeyCode;
             switch (keyCode)
             {
-                // A moves along +x and D along -x by offestd per key press; W and S do the same
+                // A moves along +x and D along -x by moveStep per key press; W and S do the same
                 // along z.
                 case Keys.A:
-                    this.caram.Transelt((1.0 * this.offestd), 0, 0);
+                    this.camera.Translate((1.0 * this.moveStep), 0, 0);
                     break;
                 case Keys.D:
-                    this.caram.Transelt((-1.0 * this.offestd), 0, 0);
+                    this.camera.Translate((-1.0 * this.moveStep), 0, 0);
                     break;
                 case Keys.S:
-                    this.caram.Transelt(0, 0, (-1.0 * this.offestd));
+                    this.camera.Translate(0, 0, (-1.0 * this.moveStep));
                     break;
                 case Keys.W:
-                    this.caram.Transelt(0, 0, (1.0 * this.offestd));
+                    this.camera.Translate(0, 0, (1.0 * this.moveStep));
                     break;
             }
         }
@@ -231,9 +231,9 @@ namespace sample
                 // The view matrix is loaded before this frame's cubes are drawn, so camera moves
                 // show in the same frame, and the cubes go on the modelview matrix even after a
                 // resize has left the projection matrix current.
-                Matrix4 matrix4 = Matrix4.LookAt(this.caram.eye, this.caram.Target, Vector3.UnitY);
+                Matrix4 view = Matrix4.LookAt(this.camera.eye, this.camera.Target, Vector3.UnitY);
                 GL.MatrixMode(MatrixMode.Modelview);
-                GL.LoadMatrix(ref matrix4);
+                GL.LoadMatrix(ref view);
                 loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
                 loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
                 loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
@@ -300,22 +300,22 @@ namespace sample
             loopForm.DrawCube(cube, new Vector3(x, y, z), cube.Index);
         }
 
-        public void DrawCube(Cube cube, float x, float y, float z, int ind)
+        public void DrawCube(Cube cube, float x, float y, float z, int index)
         {
             loopForm loopForm = this;
-            loopForm.DrawCube(cube, new Vector3(x, y, z), ind);
+            loopForm.DrawCube(cube, new Vector3(x, y, z), index);
         }
 
         /// <summary>
         /// Sets cube.Index and leaves it set. The overloads without an index pass the cube's
         /// current Index, so a later plain call keeps whatever index was set last.
         /// </summary>
-        public void DrawCube(Cube cube, Vector3 pos, int ind)
+        public void DrawCube(Cube cube, Vector3 pos, int index)
         {
             // Push/Pop confines the translation to this one cube, so positions are absolute and do
             // not add up across calls.
             GL.PushMatrix();
-            cube.Index = ind;
+            cube.Index = index;
             GL.Translate(pos);
             cube.Draw();
             GL.PopMatrix();

@@ -75,7 +75,7 @@ namespace sample.Tests
             {
                 int w = form.glControl.ClientSize.Width, h = form.glControl.ClientSize.Height;
                 var clip = Vector4.Transform(new Vector4(point, 1f),
-                    Matrix4.LookAt(form.caram.eye, form.caram.Target, Vector3.UnitY) *
+                    Matrix4.LookAt(form.camera.eye, form.camera.Target, Vector3.UnitY) *
                     Matrix4.CreatePerspectiveFieldOfView((float)Math.PI / 2f, (float)w / h, 0.1f, 30f));
                 var at = Origin(form.glControl);
                 at.Offset((int)((clip.X / clip.W + 1) / 2 * w), (int)((1 - clip.Y / clip.W) / 2 * h));
@@ -97,18 +97,18 @@ namespace sample.Tests
             Run(form =>
             {
                 // West of the house at half a storey's height, looking east along +x.
-                On(form, () => { form.caram.Eye = new Vector3(-6f, 1.5f, 5f); form.caram.XAngle = 0; form.caram.YAngle = 0; return 0; });
+                On(form, () => { form.camera.Eye = new Vector3(-6f, 1.5f, 5f); form.camera.XAngle = 0; form.camera.YAngle = 0; return 0; });
                 Thread.Sleep(500);
                 Assert.True(Drawn(form, new Vector3(2f, 1.5f, 5f)));
                 Assert.True(Drawn(form, new Vector3(2f, 4.5f, 5f)));
                 Assert.False(Drawn(form, new Vector3(2f, 8.5f, 5f)));
-                Assert.True(Drawn(form, form.caram.Target));
+                Assert.True(Drawn(form, form.camera.Target));
                 foreach (var field in typeof(loopForm).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
                     if (field.FieldType == typeof(Cube)) Assert.True(((Cube)field.GetValue(form)).IsCreate, field.Name);
                 // Turned away from the house, with no paint event, the next frames show sky.
-                On(form, () => { form.caram.XAngle = Math.PI; return 0; });
+                On(form, () => { form.camera.XAngle = Math.PI; return 0; });
                 Thread.Sleep(500);
-                Assert.False(Drawn(form, form.caram.Target));
+                Assert.False(Drawn(form, form.camera.Target));
             });
         }
 
@@ -119,7 +119,7 @@ namespace sample.Tests
             {
                 // West of the entrance, looking east at its west face; the kitchen, walls and
                 // rooms behind it are drawn after it.
-                On(form, () => { form.caram.Eye = new Vector3(-6f, 1.5f, 0.9f); form.caram.XAngle = 0; form.caram.YAngle = 0; return 0; });
+                On(form, () => { form.camera.Eye = new Vector3(-6f, 1.5f, 0.9f); form.camera.XAngle = 0; form.camera.YAngle = 0; return 0; });
                 Thread.Sleep(500);
                 var face = new Vector3(0f, 1.5f, 0.9f);
                 var unlit = Pixel(form, face);
@@ -157,7 +157,7 @@ namespace sample.Tests
                 {
                     Xdo($"windowfocus {window} key {key}");
                     Thread.Sleep(300);
-                    return On(form, () => form.caram.Eye);
+                    return On(form, () => form.camera.Eye);
                 }
                 AssertNear(new Vector3(4.5f, 8f, -5.5f), Press("w"));
                 AssertNear(new Vector3(4.5f, 8f, -6f), Press("s"));
@@ -178,11 +178,11 @@ namespace sample.Tests
                 var at = On(form, () => form.glControl.PointToScreen(new System.Drawing.Point(100, 100)));
                 Xdo($"mousemove {at.X} {at.Y} click 3");
                 Thread.Sleep(300);
-                Assert.Equal(Math.PI / 2, On(form, () => form.caram.XAngle), 6);
+                Assert.Equal(Math.PI / 2, On(form, () => form.camera.XAngle), 6);
                 Xdo($"mousemove {at.X + 50} {at.Y - 20} click 3");
                 Thread.Sleep(300);
-                Assert.Equal(Math.PI / 2 + 0.5, On(form, () => form.caram.XAngle), 5);
-                Assert.Equal(-0.3, On(form, () => form.caram.YAngle), 5);
+                Assert.Equal(Math.PI / 2 + 0.5, On(form, () => form.camera.XAngle), 5);
+                Assert.Equal(-0.3, On(form, () => form.camera.YAngle), 5);
             });
             Assert.Contains("xangle:2.070796", output.ToString());
         }

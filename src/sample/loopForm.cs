@@ -138,14 +138,14 @@ namespace sample
             GL.Viewport(0, 0, this.glControl.ClientSize.Width, this.glControl.ClientSize.Height);
             // A 90° field of view with depth from 0.1 to 30 units. A zero client height makes the
             // aspect ratio infinite or NaN, so the projection is unusable until the next resize.
-            Matrix4 projection = Matrix4.CreatePerspectiveFieldOfView((float)Math.PI / 2f, (float)this.glControl.ClientSize.Width / (float)this.glControl.ClientSize.Height, 0.1f, 30f);
+            Matrix4 projection = Matrix4.CreatePerspectiveFieldOfView((float)Math.PI / 2f, (float)this.glControl.ClientSize.Width / this.glControl.ClientSize.Height, 0.1f, 30f);
             GL.MatrixMode(MatrixMode.Projection);
             GL.LoadMatrix(ref projection);
         }
 
         public void paint(PaintEventArgs e)
         {
-            this.Render.Invoke((Unit)null);
+            this.Render.Invoke(null);
         }
 
         public void idle(EventArgs e)
@@ -153,7 +153,7 @@ namespace sample
             // Renders back to back while no window messages are waiting, so frames run
             // continuously rather than only on paint.
             while (this.glControl.IsIdle)
-                this.Render.Invoke((Unit)null);
+                this.Render.Invoke(null);
         }
 
         public void mouseDown(MouseEventArgs e)
@@ -162,14 +162,14 @@ namespace sample
             {
                 // Vector2.Zero means "no previous point", so a press exactly at pixel (0,0)
                 // records a start point instead of turning the camera.
-                if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Vector2>(this.oldMouseLocation, Vector2.Zero))
+                if (this.oldMouseLocation == Vector2.Zero)
                 {
-                    this.oldMouseLocation = new Vector2((float)e.X, (float)e.Y);
+                    this.oldMouseLocation = new Vector2(e.X, e.Y);
                 }
                 else
                 {
-                    float dx = (float)e.X - this.oldMouseLocation.X;
-                    float dy = (float)e.Y - this.oldMouseLocation.Y;
+                    float dx = e.X - this.oldMouseLocation.X;
+                    float dy = e.Y - this.oldMouseLocation.Y;
                     // The pixel delta is scaled by turnScale * 0.1, and y is negated so dragging
                     // up turns upward. With turnScale = 1, a 10-pixel drag turns by 1.
                     this.camera.Rotate(dx * this.turnScale * 0.1f, dy * this.turnScale * -0.1f);
@@ -177,27 +177,26 @@ namespace sample
             }
             // The point is stored even for other buttons, so the next right press measures from
             // wherever the last press of any button was.
-            this.oldMouseLocation = new Vector2((float)e.X, (float)e.Y);
+            this.oldMouseLocation = new Vector2(e.X, e.Y);
         }
 
         public void keyDown(KeyEventArgs e)
         {
-            Keys keyCode = e.KeyCode;
-            switch (keyCode)
+            switch (e.KeyCode)
             {
                 // A moves along +x and D along -x by moveStep per key press; W and S do the same
                 // along z.
                 case Keys.A:
-                    this.camera.Translate((1.0 * this.moveStep), 0, 0);
+                    this.camera.Translate(this.moveStep, 0, 0);
                     break;
                 case Keys.D:
-                    this.camera.Translate((-1.0 * this.moveStep), 0, 0);
+                    this.camera.Translate(-this.moveStep, 0, 0);
                     break;
                 case Keys.S:
-                    this.camera.Translate(0, 0, (-1.0 * this.moveStep));
+                    this.camera.Translate(0, 0, -this.moveStep);
                     break;
                 case Keys.W:
-                    this.camera.Translate(0, 0, (1.0 * this.moveStep));
+                    this.camera.Translate(0, 0, this.moveStep);
                     break;
             }
         }
@@ -226,7 +225,6 @@ namespace sample
             // redraw.
             get
             {
-                loopForm loopForm = this;
                 GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
                 // The view matrix is loaded before this frame's cubes are drawn, so camera moves
                 // show in the same frame, and the cubes go on the modelview matrix even after a
@@ -234,54 +232,54 @@ namespace sample
                 Matrix4 view = Matrix4.LookAt(this.camera.eye, this.camera.Target, Vector3.UnitY);
                 GL.MatrixMode(MatrixMode.Modelview);
                 GL.LoadMatrix(ref view);
-                loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
-                loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
-                loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
-                loopForm.DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
-                loopForm.DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
-                loopForm.DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
-                loopForm.DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
-                loopForm.DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
-                loopForm.DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
-                loopForm.DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
-                loopForm.DrawCube(this.cubeWall1, Vector3.Zero);
-                loopForm.DrawCube(this.cubeWall2, new Vector3(1.5f, 0.0f, 0.0f));
-                loopForm.DrawCube(this.cubeWall3, new Vector3(1.5f, 0.0f, 0.0f));
-                loopForm.DrawCube(this.cubeWall4, new Vector3(6f, 0.0f, 0.0f));
-                loopForm.DrawCube(this.cubeWall5, new Vector3(6f, 0.0f, 1.8f));
+                DrawCube(this.cubeEnter, Vector3.Zero);
+                DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
+                DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
+                DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
+                DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
+                DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
+                DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
+                DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
+                DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
+                DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
+                DrawCube(this.cubeWall1, Vector3.Zero);
+                DrawCube(this.cubeWall2, new Vector3(1.5f, 0.0f, 0.0f));
+                DrawCube(this.cubeWall3, new Vector3(1.5f, 0.0f, 0.0f));
+                DrawCube(this.cubeWall4, new Vector3(6f, 0.0f, 0.0f));
+                DrawCube(this.cubeWall5, new Vector3(6f, 0.0f, 1.8f));
                 // One wall cube is placed at three positions, so changing its size moves all three
                 // walls.
-                loopForm.DrawCube(this.cubeWall6, new Vector3(9f, 0.0f, 1.8f));
-                loopForm.DrawCube(this.cubeWall6, new Vector3(7.5f, 0.0f, 5.1f));
-                loopForm.DrawCube(this.cubeWall6, new Vector3(3.9f, 0.0f, 5.1f));
-                loopForm.DrawCube(this.cubeWall7, new Vector3(3.9f, 0.0f, 9f));
-                loopForm.DrawCube(this.cubeWall8, new Vector3(6f, 0.0f, 9f));
+                DrawCube(this.cubeWall6, new Vector3(9f, 0.0f, 1.8f));
+                DrawCube(this.cubeWall6, new Vector3(7.5f, 0.0f, 5.1f));
+                DrawCube(this.cubeWall6, new Vector3(3.9f, 0.0f, 5.1f));
+                DrawCube(this.cubeWall7, new Vector3(3.9f, 0.0f, 9f));
+                DrawCube(this.cubeWall8, new Vector3(6f, 0.0f, 9f));
                 // The same bathroom-part cube is drawn at two positions.
-                loopForm.DrawCube(this.cubeBathroom1, new Vector3(3.9f, 0.0f, 1.8f));
-                loopForm.DrawCube(this.cubeBathroom2, new Vector3(3.9f, 0.0f, 1.8f));
-                loopForm.DrawCube(this.cubeBathroom2, new Vector3(6f, 0.0f, 1.8f));
-                loopForm.DrawCube(this.cubeFence1, 0.0f, 1f, 8.1f);
-                loopForm.DrawCube(this.cubeFence2, 0.0f, 1f, 10f);
-                loopForm.DrawCube(this.cubeFence3, 2.3f, 1f, 10f);
-                loopForm.DrawCube(this.cubeFence4, 2.3f, 1f, 12.1f);
-                loopForm.DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 12f));
-                loopForm.DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 9.9f));
-                loopForm.DrawCube(this.cubePillar2, new Vector3(0.0f, 0.0f, 9.9f));
+                DrawCube(this.cubeBathroom1, new Vector3(3.9f, 0.0f, 1.8f));
+                DrawCube(this.cubeBathroom2, new Vector3(3.9f, 0.0f, 1.8f));
+                DrawCube(this.cubeBathroom2, new Vector3(6f, 0.0f, 1.8f));
+                DrawCube(this.cubeFence1, 0.0f, 1f, 8.1f);
+                DrawCube(this.cubeFence2, 0.0f, 1f, 10f);
+                DrawCube(this.cubeFence3, 2.3f, 1f, 10f);
+                DrawCube(this.cubeFence4, 2.3f, 1f, 12.1f);
+                DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 12f));
+                DrawCube(this.cubePillar, new Vector3(2.3f, 0.0f, 9.9f));
+                DrawCube(this.cubePillar2, new Vector3(0.0f, 0.0f, 9.9f));
                 // The second storey reuses the ground-floor room cubes lifted 3 units in y. Only
                 // the rooms are repeated; walls, fences and pillars exist on the ground floor
                 // only. Push/Pop keeps the lift out of the camera matrix.
                 GL.PushMatrix();
                 GL.Translate(0.0f, 3f, 0.0f);
-                loopForm.DrawCube(this.cubeEnter, Vector3.Zero);
-                loopForm.DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
-                loopForm.DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
-                loopForm.DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
-                loopForm.DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
-                loopForm.DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
-                loopForm.DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
-                loopForm.DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
-                loopForm.DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
-                loopForm.DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
+                DrawCube(this.cubeEnter, Vector3.Zero);
+                DrawCube(this.cubeParlor, 0.0f, 0.0f, 1.8f);
+                DrawCube(this.cubeBalcony1, 0.0f, 0.0f, 8.1f);
+                DrawCube(this.cubeBalcony2, 2.3f, 0.0f, 10f);
+                DrawCube(this.cubeBalcony3, 3.9f, 0.0f, 9f);
+                DrawCube(this.cubeKitchen, 1.5f, 0.0f, 0.0f);
+                DrawCube(this.cubeBathroom, 3.9f, 0.0f, 1.8f);
+                DrawCube(this.cubeGallery, 3.9f, 0.0f, 3.9f);
+                DrawCube(this.cubeMasterBedroom, 3.9f, 0.0f, 5.1f);
+                DrawCube(this.cubeSecondbedroom, 6f, 0.0f, 1.8f);
                 GL.PopMatrix();
                 this.glControl.SwapBuffers();
                 return FSharpFunc<Unit, Unit>.FromConverter(unit => null);
@@ -290,20 +288,17 @@ namespace sample
 
         public void DrawCube(Cube cube, Vector3 pos)
         {
-            loopForm loopForm = this;
-            loopForm.DrawCube(cube, pos, cube.Index);
+            DrawCube(cube, pos, cube.Index);
         }
 
         public void DrawCube(Cube cube, float x, float y, float z)
         {
-            loopForm loopForm = this;
-            loopForm.DrawCube(cube, new Vector3(x, y, z), cube.Index);
+            DrawCube(cube, new Vector3(x, y, z), cube.Index);
         }
 
         public void DrawCube(Cube cube, float x, float y, float z, int index)
         {
-            loopForm loopForm = this;
-            loopForm.DrawCube(cube, new Vector3(x, y, z), index);
+            DrawCube(cube, new Vector3(x, y, z), index);
         }
 
         /// <summary>

@@ -73,11 +73,11 @@ namespace sample
         /// <summary>
         /// Writes the value in F#'s %A structured format as one line on standard output.
         /// </summary>
-        internal static void PrintValue<T>(T array)
+        internal static void PrintValue<T>(T value)
         {
-            var array_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<T, Unit>, System.IO.TextWriter, Unit, Unit, T>("%A");
+            var format = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<T, Unit>, System.IO.TextWriter, Unit, Unit, T>("%A");
             PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<T, Unit>>(
-                Console.Out, array_).Invoke(array);
+                Console.Out, format).Invoke(value);
         }
 
         [Serializable]
@@ -101,7 +101,7 @@ namespace sample
                 set { ei = value; }
             }
 
-            public int TriangelCount
+            public int ElementCount
             {
                 get { return count; }
                 set { count = value; }
@@ -164,10 +164,10 @@ namespace sample
                 this.typeFunc = e;
             }
 
-            public override Unit Invoke(T array)
+            public override Unit Invoke(T value)
             {
                 PrintTypeFunc e = typeFunc;
-                PrintValue<T>(array);
+                PrintValue<T>(value);
                 return null;
             }
         }
@@ -175,7 +175,7 @@ namespace sample
         [Serializable]
         public class Cube : ShapeBase
         {
-            internal int id;
+            internal int index;
             internal System.Drawing.Color color;
             internal OpenTK.Vector3[] v8;
 
@@ -202,9 +202,9 @@ namespace sample
                 // An Index outside 0..7 draws the cube untranslated. v8 serves both as the vertex
                 // data and as the offset table, so it needs at least eight entries: the face
                 // indices below reach 7.
-                if ((id >= 0) && (id < 8))
+                if ((index >= 0) && (index < 8))
                 {
-                    OpenTK.Graphics.OpenGL.GL.Translate(v8[id]);
+                    OpenTK.Graphics.OpenGL.GL.Translate(v8[index]);
                 }
 
                 Cube cube = self;
@@ -229,11 +229,11 @@ namespace sample
             public override void Init()
             {
                 Cube cube = this;
-                int num = 0;
-                OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out num);
-                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, num);
+                int buffer = 0;
+                OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out buffer);
+                OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, buffer);
                 OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, new IntPtr(12 * v8.Length), v8, OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
-                vi = num;
+                vi = buffer;
                 bCreate = true;
                 // Seeded from the object's hash, which Cube does not override. Each instance gets
                 // its own colour, but that colour is not reproducible between runs. Next's upper
@@ -245,8 +245,8 @@ namespace sample
 
             public int Index
             {
-                get { return id; }
-                set { id = value; }
+                get { return index; }
+                set { index = value; }
             }
 
             public System.Drawing.Color Color
@@ -305,9 +305,9 @@ namespace sample
                 get { return xangle; }
                 set {
                     // Every assignment is printed, including the raw value before it is wrapped.
-                    var angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, Unit>, System.IO.TextWriter, Unit, Unit, double>("xangle:%f");
+                    var format = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, Unit>, System.IO.TextWriter, Unit, Unit, double>("xangle:%f");
                     PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, Unit>>(
-                        Console.Out, angle_).Invoke(value);
+                        Console.Out, format).Invoke(value);
                     // This is not a modulo. For example, 6.4 becomes 0 and -0.1 becomes exactly
                     // 2π, so a step across the boundary loses its remainder.
                     if (value > (2.0 * Math.PI))
@@ -333,11 +333,11 @@ namespace sample
             public OpenTK.Vector3 Target
             {
                 get {
-                    double pd = Math.Cos(this.yangle);
-                    var clo = (eye.X + this.eyeLength * pd * Math.Cos(this.xangle));
-                    var clo2 = (eye.Y + this.eyeLength * Math.Sin(this.yangle));
-                    var clo3 = (eye.Z + this.eyeLength * pd * Math.Sin(this.xangle));
-                    return new OpenTK.Vector3((float)clo, (float)clo2, (float)clo3);
+                    double horizontal = Math.Cos(this.yangle);
+                    var x = (eye.X + this.eyeLength * horizontal * Math.Cos(this.xangle));
+                    var y = (eye.Y + this.eyeLength * Math.Sin(this.yangle));
+                    var z = (eye.Z + this.eyeLength * horizontal * Math.Sin(this.xangle));
+                    return new OpenTK.Vector3((float)x, (float)y, (float)z);
                 }
             }
 
@@ -358,17 +358,17 @@ namespace sample
                 ny = vp.Y + y;
                 vp = this.eye;
                 nz = vp.Z + z * sinx - x * cosx;
-                Microsoft.FSharp.Core.FSharpFunc<double,Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>> hf;
-                var angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("angle:%f, sinx:%f, cosx:%f");
-                hf = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
-                    Console.Out, angle_);
+                Microsoft.FSharp.Core.FSharpFunc<double,Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>> print;
+                var format = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("angle:%f, sinx:%f, cosx:%f");
+                print = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
+                    Console.Out, format);
                 // Prints the angle, its sine and its cosine, then the new position, before the eye
                 // is replaced.
-                FSharpFunc<double, double>.InvokeFast<double, Unit>(new AngleLog1(hf), this.xangle, sinx, cosx);
-                angle_ = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("x:%f, y:%f, z:%f");
-                hf = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
-                    Console.Out, angle_);
-                FSharpFunc<double, double>.InvokeFast<double, Unit>(new PositionLog1(hf), nx, ny, nz);
+                FSharpFunc<double, double>.InvokeFast<double, Unit>(new AngleLog1(print), this.xangle, sinx, cosx);
+                format = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("x:%f, y:%f, z:%f");
+                print = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
+                    Console.Out, format);
+                FSharpFunc<double, double>.InvokeFast<double, Unit>(new PositionLog1(print), nx, ny, nz);
                 eye = new OpenTK.Vector3((float) nx, (float) ny, (float) nz);
 
             }

@@ -42,8 +42,8 @@ namespace Home
         /// <summary>
         /// Tolerance in pixels when deciding whether the player came from above onto a platform.
         /// </summary>
-        private int helper = 10;
-        private long currentHighscore;
+        private int landingTolerance = 10;
+        private long currentScore;
         private bool gameStarted, gameOver, newHighscore, paused, returnToMenuBool;
         private readonly string fileName = "highscore.txt";
         private const float VOLUME = 0.25f;
@@ -143,7 +143,7 @@ namespace Home
                 {
                     // The score rises by one each update once the player has moved, so it depends
                     // on the update rate.
-                    currentHighscore++;
+                    currentScore++;
                 }
 
                 player.Update(gameTime);
@@ -169,10 +169,10 @@ namespace Home
                         if (entity.GetType() == typeof(Platform))
                         {
                             // Landing counts only if the player's top is above the platform top
-                            // minus (player height - helper), meaning nearly all of the player is
-                            // above it. With height 38 and helper 10 the player's y must be over
-                            // 28 above the platform's y.
-                            if (player.GetY() < entity.GetY() - (player.GetHeight() - helper) && !(player.GetIsOnPlatform()))
+                            // minus (player height - landingTolerance), meaning nearly all of the
+                            // player is above it. With height 38 and landingTolerance 10 the
+                            // player's y must be over 28 above the platform's y.
+                            if (player.GetY() < entity.GetY() - (player.GetHeight() - landingTolerance) && !(player.GetIsOnPlatform()))
                             {
                                 player.SetIsOnPlatform(true); // set platform check to true;
                                 player.SetPlatform(entity);
@@ -277,7 +277,7 @@ namespace Home
 
             if (!gameOver)
             {
-                spriteBatch.DrawString(scoreFont, currentHighscore.ToString(), new Vector2(windowWidth / 2 - scoreFont.MeasureString(currentHighscore.ToString()).X / 2, 20), Color.Black);
+                spriteBatch.DrawString(scoreFont, currentScore.ToString(), new Vector2(windowWidth / 2 - scoreFont.MeasureString(currentScore.ToString()).X / 2, 20), Color.Black);
                 pauseButton.Draw(gameTime, spriteBatch);
                 // Text is hidden when highscore.GetHighscore returns "no_highscore".
                 if(highscoreToBeat != "no_highscore") {
@@ -293,7 +293,7 @@ namespace Home
                 else spriteBatch.DrawString(scoreFont, "Your score:", new Vector2(180, 250), Color.Black);
 
 
-                spriteBatch.DrawString(scoreFont, (currentHighscore).ToString(), new Vector2(280, 320), Color.Black);
+                spriteBatch.DrawString(scoreFont, currentScore.ToString(), new Vector2(280, 320), Color.Black);
                 restartButton.Draw(gameTime, spriteBatch);
                 returnToMenuButton.Draw(gameTime, spriteBatch);
             }
@@ -330,7 +330,7 @@ namespace Home
             newHighscore = false;
 
             gameStarted = false;
-            currentHighscore = 0;
+            currentScore = 0;
             highscoreToBeat = highscore.GetHighscore();
 
             entities.Clear();
@@ -351,8 +351,8 @@ namespace Home
             int lowestY = 800;
             int lowestX = 0;
 
-            int playerWidth = 150;
-            int playerHeight = 30;
+            int platformWidth = 150;
+            int platformHeight = 30;
 
             foreach (Entity entity in entities)
             {
@@ -366,20 +366,20 @@ namespace Home
 
             // Turns the highest platform's corner into its centre, assuming the 150x30 size even
             // when it is the wider ground.
-            lowestX = lowestX + playerWidth / 2;
-            lowestY = lowestY + playerHeight / 2;
+            lowestX = lowestX + platformWidth / 2;
+            lowestY = lowestY + platformHeight / 2;
 
             int xMin = 50;
-            int xMax = 125;
-            int yMin = 320;
+            int yMin = 125;
+            int xMax = 320;
             int yMax = 200;
             // The new centre must be at least this far from both window edges.
-            int xMinMax = 120; // jump cannot reach these values
+            int edgeDistanceMin = 120; // jump cannot reach these values
             int xNew;
             int yNew;
 
-            // Rejection sampling: x anywhere in the window, y in [-400, 0). Names are swapped, but
-            // the tests are 50..320 horizontal and 125..200 vertical distance from that centre.
+            // Rejection sampling: x anywhere in the window, y in [-400, 0). The tests are 50..320
+            // horizontal and 125..200 vertical distance from that centre.
             // The loop has no limit and only ends when such a point is found.
             do
             {
@@ -387,31 +387,29 @@ namespace Home
                 yNew = random.Next(-400, 0);
 
 
-                int tempX = Math.Abs(xNew - lowestX);
-                int tempY = Math.Abs(yNew - lowestY);
-                // Helper if new X is closer to left or right side;
-                int helperX;
+                int distanceX = Math.Abs(xNew - lowestX);
+                int distanceY = Math.Abs(yNew - lowestY);
+                // The distance to the nearer side of the window.
+                int edgeDistance;
                 if (xNew < windowWidth / 2)
                 {
-                    helperX = xNew;
+                    edgeDistance = xNew;
                 }
                 else
                 {
-                    helperX = Math.Abs(windowWidth - xNew);
+                    edgeDistance = Math.Abs(windowWidth - xNew);
                 }
 
 
-                if (tempX >= xMin && tempX <= yMin && tempY >= xMax && tempY <= yMax && helperX >= xMinMax)
+                if (distanceX >= xMin && distanceX <= xMax && distanceY >= yMin && distanceY <= yMax && edgeDistance >= edgeDistanceMin)
                 {
                     break;
                 }
             } while (true);
             // Converts the chosen centre back to a top-left corner for the 150x30 platform.
-            xNew = xNew - playerWidth / 2;
-            yNew = yNew - playerHeight / 2;
-            int newWidth = playerWidth;
-            int newHeight = playerHeight;
-            entities.Add(new Platform(xNew, yNew, newWidth, newHeight, platformTexture, spikeTexture, (currentHighscore>difficulty)));
+            xNew = xNew - platformWidth / 2;
+            yNew = yNew - platformHeight / 2;
+            entities.Add(new Platform(xNew, yNew, platformWidth, platformHeight, platformTexture, spikeTexture, (currentScore>difficulty)));
         }
 
         public void CreatePlatform(int x, int y, int w, int h, Texture2D platformTexture, Texture2D spikeTexture, bool spikeEnabled)
@@ -519,7 +517,7 @@ namespace Home
             {
                 long storedHighscore;
                 storedHighscore = long.Parse(File.ReadAllText(fileName));
-                if(currentHighscore > storedHighscore)
+                if(currentScore > storedHighscore)
                 {
                     newHighscore = true;
                 }
@@ -531,7 +529,7 @@ namespace Home
 
             if (newHighscore)
             {
-                File.WriteAllText(fileName, currentHighscore.ToString());
+                File.WriteAllText(fileName, currentScore.ToString());
             }
         }
     }

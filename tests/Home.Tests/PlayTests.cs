@@ -47,7 +47,7 @@ namespace Home.Tests
             d.Key("d+w", release: false);
             d.Until(g => Pl(g).GetIsJumping() && Get<double>(Pl(g), "velocity_x") == 0.3);
             Xdo("keyup d+w sleep 0.2");
-            d.Until(g => Entities(g)[0].GetY() > 700 && Get<long>(P(g), "currentHighscore") > 0);
+            d.Until(g => Entities(g)[0].GetY() > 700 && Get<long>(P(g), "currentScore") > 0);
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace Home.Tests
             });
             int Spiked(long score) => d.On(g =>
             {
-                Set(P(g), "currentHighscore", score);
+                Set(P(g), "currentScore", score);
                 for (int i = 0; i < 40; i++) P(g).CreatePlatform();
                 return Entities(g).Skip(Entities(g).Count - 40).Count(p => p.GetSpike() != null);
             });
@@ -86,9 +86,9 @@ namespace Home.Tests
         public void FallingOutEndsTheRoundAndStoresABetterScore()
         {
             var d = StartRound("1");
-            d.Until(g => Get<long>(P(g), "currentHighscore") > 1);
+            d.Until(g => Get<long>(P(g), "currentScore") > 1);
             Fall(d);
-            long score = d.Get<long>("play.currentHighscore");
+            long score = d.Get<long>("play.currentScore");
             Assert.True(d.Get<bool>("play.newHighscore"));
             Assert.Equal(score.ToString(), File.ReadAllText(Path.Combine(d.Dir, "highscore.txt")));
         }
@@ -101,14 +101,14 @@ namespace Home.Tests
             Assert.True(d.Get<bool>("play.paused"));
             Assert.Equal(MediaState.Paused, d.On(g => MediaPlayer.State));
             Assert.Same(d.Get<Texture2D>("play.continueButtonTexture"), d.Get<Texture2D>("play.pauseButton.texture"));
-            long score = d.Get<long>("play.currentHighscore");
+            long score = d.Get<long>("play.currentScore");
             d.Until(g => true);
-            Assert.Equal(score, d.Get<long>("play.currentHighscore"));
+            Assert.Equal(score, d.Get<long>("play.currentScore"));
             d.Key("p");
             Assert.False(d.Get<bool>("play.paused"));
             Assert.Equal(MediaState.Playing, d.On(g => MediaPlayer.State));
             Assert.Same(d.Get<Texture2D>("play.pauseButtonTexture"), d.Get<Texture2D>("play.pauseButton.texture"));
-            d.Until(g => Get<long>(P(g), "currentHighscore") > score);
+            d.Until(g => Get<long>(P(g), "currentScore") > score);
         }
 
         [Fact]
@@ -118,7 +118,7 @@ namespace Home.Tests
             Fall(d);
             d.Key("r");
             Assert.False(d.Get<bool>("play.gameOver"));
-            Assert.Equal(0, d.Get<long>("play.currentHighscore"));
+            Assert.Equal(0, d.Get<long>("play.currentScore"));
             Fall(d);
             d.Click(300, 500);
             Assert.False(d.Get<bool>("play.gameOver"));

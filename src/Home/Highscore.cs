@@ -87,7 +87,7 @@ namespace Home
             {
                 // The file text is drawn as is, with no parsing. Characters the font lacks can
                 // make DrawString throw.
-                spriteBatch.DrawString(scoreFont, highscore.ToString(), new Vector2(WINDOW_WIDTH / 2 - scoreFont.MeasureString(highscore.ToString()).X / 2, 350), Color.Black);
+                spriteBatch.DrawString(scoreFont, highscore, new Vector2(WINDOW_WIDTH / 2 - scoreFont.MeasureString(highscore).X / 2, 350), Color.Black);
             }
             else
             {

@@ -24,9 +24,9 @@ namespace Home
         private bool isJumping;
         private bool isFalling;
         /// <summary>
-        /// Walking speed in pixels per ms. It is not used for falling.
+        /// Walking speed in pixels per ms.
         /// </summary>
-        private const double fallingSpeed = 0.4;
+        private const double walkingSpeed = 0.4;
         private bool impulseGiven;
         private bool movedOnce;
         private const float VOLUME = 0.25f;
@@ -97,7 +97,7 @@ namespace Home
                         // wins because it sets impulseGiven first.
                         if (!impulseGiven)
                         {
-                            velocity_x = -0.3;
+                            velocity_x = -SPEED;
                             impulseGiven = true;
                         }
                     }
@@ -118,7 +118,7 @@ namespace Home
             {
                 if (velocity_y < 0.7)
                 {
-                    velocity_y += 1 * gravity * gameTime.ElapsedGameTime.Milliseconds;
+                    velocity_y += gravity * gameTime.ElapsedGameTime.Milliseconds;
                 }
             }
 
@@ -145,7 +145,7 @@ namespace Home
                 // frame.
                 if (x < WINDOW_WIDTH - 50)
                 {
-                    x = (int)(x + fallingSpeed * gameTime.ElapsedGameTime.Milliseconds);
+                    x = (int)(x + walkingSpeed * gameTime.ElapsedGameTime.Milliseconds);
                     
                 }
                 movedOnce = true;
@@ -155,7 +155,7 @@ namespace Home
             {
                 if (x > 0)
                 {
-                    x = (int)(x - fallingSpeed * gameTime.ElapsedGameTime.Milliseconds);
+                    x = (int)(x - walkingSpeed * gameTime.ElapsedGameTime.Milliseconds);
                 }
                 movedOnce = true;
             }
@@ -163,7 +163,7 @@ namespace Home
             // Lets a direction pressed after takeoff still give the single impulse in mid-air.
             if ((state.IsKeyDown(Keys.Left) && isJumping && !impulseGiven) || (state.IsKeyDown(Keys.A) && isJumping && !impulseGiven))
             {
-                velocity_x = -0.3;
+                velocity_x = -SPEED;
                 impulseGiven = true;
             }
 

@@ -25,7 +25,7 @@ namespace sample
             /// </summary>
             public int GetHashCode(System.Collections.IEqualityComparer comp)
             {
-                int num = default(int);
+                int num = 0;
                 num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector3>(comp, Position) + ((num << 6) + (num >> 2));
                 num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector3>(comp, Normal) + ((num << 6) + (num >> 2));
                 num = -1640531527 + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<OpenTK.Vector2>(comp, TexCoord) + ((num << 6) + (num >> 2));
@@ -40,10 +40,9 @@ namespace sample
             public bool Equals(object obj, System.Collections.IEqualityComparer comp)
             {
                 // Any object that is not a T2N3V3, including null, is unequal.
-                if (!LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<T2N3V3>(obj)) return false; else
+                if (!(obj is T2N3V3)) return false; else
                 {
-                    var x = (T2N3V3)obj;
-                    ref T2N3V3 other = ref x;
+                    var other = (T2N3V3)obj;
                     return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector2>(comp, this.TexCoord, other.TexCoord) ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector3>(comp, this.Normal, other.Normal) ? LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<OpenTK.Vector3>(comp, this.Position, other.Position) : false : false;
                 }
             }
@@ -55,8 +54,7 @@ namespace sample
                 Position = p;
             }
 
-            public bool Equals(T2N3V3 obj) {
-                ref T2N3V3 other = ref obj;
+            public bool Equals(T2N3V3 other) {
                 // float.Equals treats NaN components as equal to themselves, where the vectors' own
                 // Equals, which the ER comparison calls, does not. This keeps Equals reflexive for
                 // use as a dictionary key.
@@ -66,7 +64,7 @@ namespace sample
             }
 
             public override bool Equals(object obj) {
-                return LanguagePrimitives.IntrinsicFunctions.TypeTestGeneric<T2N3V3>(obj) ? this.Equals((T2N3V3)obj) : false;
+                return obj is T2N3V3 ? this.Equals((T2N3V3)obj) : false;
             }
         }
 
@@ -166,7 +164,6 @@ namespace sample
 
             public override Unit Invoke(T value)
             {
-                PrintTypeFunc e = typeFunc;
                 PrintValue<T>(value);
                 return null;
             }
@@ -181,9 +178,7 @@ namespace sample
 
             public override void Draw()
             {
-                var created = true;
-                Cube self = this;
-                if (bCreate != created)
+                if (!bCreate)
                 {
                     Init();
                 }
@@ -207,8 +202,7 @@ namespace sample
                     OpenTK.Graphics.OpenGL.GL.Translate(v8[index]);
                 }
 
-                Cube cube = self;
-                OpenTK.Graphics.OpenGL.GL.Color3(cube.Color);
+                OpenTK.Graphics.OpenGL.GL.Color3(Color);
                 // Each face is drawn with one normal set for the whole face. The six index lists
                 // pick four corners each.
                 OpenTK.Graphics.OpenGL.GL.Normal3(OpenTK.Vector3.UnitZ);
@@ -228,11 +222,10 @@ namespace sample
 
             public override void Init()
             {
-                Cube cube = this;
                 int buffer = 0;
                 OpenTK.Graphics.OpenGL.GL.GenBuffers(1, out buffer);
                 OpenTK.Graphics.OpenGL.GL.BindBuffer(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, buffer);
-                OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, new IntPtr(12 * v8.Length), v8, OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
+                OpenTK.Graphics.OpenGL.GL.BufferData(OpenTK.Graphics.OpenGL.BufferTarget.ArrayBuffer, new IntPtr(OpenTK.Vector3.SizeInBytes * v8.Length), v8, OpenTK.Graphics.OpenGL.BufferUsageHint.StaticDraw);
                 vi = buffer;
                 bCreate = true;
                 // Seeded from the object's hash, which Cube does not override. Each instance gets
@@ -240,7 +233,7 @@ namespace sample
                 // bound is exclusive, so each channel is 0..254.
                 var random = new Random(GetHashCode());
                 // Init overwrites any Color set before the first Draw.
-                cube.Color = System.Drawing.Color.FromArgb(random.Next(0, 255), random.Next(0, 255), random.Next(0, 255));
+                Color = System.Drawing.Color.FromArgb(random.Next(0, 255), random.Next(0, 255), random.Next(0, 255));
             }
 
             public int Index
@@ -352,12 +345,9 @@ namespace sample
                 double sinx = Math.Sin(this.xangle);
                 double cosx = Math.Cos(this.xangle);
                 double nx, ny, nz;
-                OpenTK.Vector3 vp = this.eye;
-                nx = vp.X + x * sinx + z * cosx;
-                vp = this.eye;
-                ny = vp.Y + y;
-                vp = this.eye;
-                nz = vp.Z + z * sinx - x * cosx;
+                nx = eye.X + x * sinx + z * cosx;
+                ny = eye.Y + y;
+                nz = eye.Z + z * sinx - x * cosx;
                 Microsoft.FSharp.Core.FSharpFunc<double,Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.FSharpFunc<double, Microsoft.FSharp.Core.Unit>>> print;
                 var format = new Microsoft.FSharp.Core.PrintfFormat<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>, System.IO.TextWriter, Unit, Unit, Tuple<double, double, double>>("angle:%f, sinx:%f, cosx:%f");
                 print = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>>(
@@ -375,32 +365,23 @@ namespace sample
 
             public void UpAndDown(double y)
             {
-                Camera camera = this;
-                double r1 = y;
                 // Goes through the YAngle setter, so a result above π resets the angle to 0.
-                double r0 = this.yangle + r1;
-                camera.YAngle = r0;
+                YAngle = this.yangle + y;
             }
 
             public void RightAndLeft(double x)
             {
-                Camera camera = this;
-                double r1 = x;
                 // Goes through the XAngle setter, so the result is wrapped and printed.
-                double r0 = this.xangle + r1;
-                camera.XAngle = r0;
+                XAngle = this.xangle + x;
             }
 
             public void Rotate(double x, double y)
             {
-                Camera camera_ = this;
                 // Both new angles are taken from the values before either setter runs. The setters
                 // do not depend on each other, so the order of the two assignments does not
                 // matter.
-                var xangle_ = xangle + x;
-                var yangle_ = yangle + y;
-                camera_.YAngle = yangle_;
-                camera_.XAngle = xangle_;
+                YAngle = yangle + y;
+                XAngle = xangle + x;
             }
         }
 

@@ -57,32 +57,32 @@ namespace Home
             titleFont = Content.Load<SpriteFont>("Font/Title");
 
 
-            Texture2D highscoreButton1Texture = Content.Load<Texture2D>("ButtonTexture/highscore_button");
-            Texture2D switchToPlayButton1Texture = Content.Load<Texture2D>("ButtonTexture/start_button");
-            Texture2D switchToCreditsButton1Texture = Content.Load<Texture2D>("ButtonTexture/credits_button");
-            Texture2D exitButton1Texture = Content.Load<Texture2D>("ButtonTexture/exit_button");
+            Texture2D highscoreButtonTexture = Content.Load<Texture2D>("ButtonTexture/highscore_button");
+            Texture2D switchToPlayButtonTexture = Content.Load<Texture2D>("ButtonTexture/start_button");
+            Texture2D switchToCreditsButtonTexture = Content.Load<Texture2D>("ButtonTexture/credits_button");
+            Texture2D exitButtonTexture = Content.Load<Texture2D>("ButtonTexture/exit_button");
 
-            Texture2D highscoreButton1TextureHover = Content.Load<Texture2D>("ButtonTexture/highscore_button_hover");
-            Texture2D switchToPlayButton1TextureHover = Content.Load<Texture2D>("ButtonTexture/start_button_hover");
-            Texture2D switchToCreditsButton1TextureHover = Content.Load<Texture2D>("ButtonTexture/credits_button_hover");
-            Texture2D exitButton1TextureHover = Content.Load<Texture2D>("ButtonTexture/exit_button_hover");
+            Texture2D highscoreButtonTextureHover = Content.Load<Texture2D>("ButtonTexture/highscore_button_hover");
+            Texture2D switchToPlayButtonTextureHover = Content.Load<Texture2D>("ButtonTexture/start_button_hover");
+            Texture2D switchToCreditsButtonTextureHover = Content.Load<Texture2D>("ButtonTexture/credits_button_hover");
+            Texture2D exitButtonTextureHover = Content.Load<Texture2D>("ButtonTexture/exit_button_hover");
 
 
             // Buttons share x=150 and size 300x100 and stack every 100 pixels from y=225, so they
             // fill the translucent panel drawn at y 200..650.
-            switchToPlayButton = new Button(150, 225, 300, 100, switchToPlayButton1Texture, switchToPlayButton1TextureHover);
+            switchToPlayButton = new Button(150, 225, 300, 100, switchToPlayButtonTexture, switchToPlayButtonTextureHover);
             switchToPlayButton.onClick += SwitchToPlay;
 
 
-            switchToHighscoreButton = new Button(150, 325, 300, 100, highscoreButton1Texture, highscoreButton1TextureHover);
+            switchToHighscoreButton = new Button(150, 325, 300, 100, highscoreButtonTexture, highscoreButtonTextureHover);
             switchToHighscoreButton.onClick += SwitchToHighscore;
 
 
-            switchToCreditsButton = new Button(150, 425, 300, 100, switchToCreditsButton1Texture, switchToCreditsButton1TextureHover);
+            switchToCreditsButton = new Button(150, 425, 300, 100, switchToCreditsButtonTexture, switchToCreditsButtonTextureHover);
             switchToCreditsButton.onClick += SwitchToCredits;
 
 
-            exitButton = new Button(150, 525, 300, 100, exitButton1Texture, exitButton1TextureHover);
+            exitButton = new Button(150, 525, 300, 100, exitButtonTexture, exitButtonTextureHover);
             exitButton.onClick += Exit;
         }
 

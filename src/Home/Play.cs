@@ -88,8 +88,8 @@ namespace Home
             platformTexture = Content.Load<Texture2D>("platform");
             spikeTexture = Content.Load<Texture2D>("spikes");
 
-            Texture2D restartButton1Texture = Content.Load<Texture2D>("ButtonTexture/restart_button");
-            Texture2D restartButton1TextureHover = Content.Load<Texture2D>("ButtonTexture/restart_button_hover");
+            Texture2D restartButtonTexture = Content.Load<Texture2D>("ButtonTexture/restart_button");
+            Texture2D restartButtonTextureHover = Content.Load<Texture2D>("ButtonTexture/restart_button_hover");
 
             pauseButtonTexture = Content.Load<Texture2D>("ButtonTexture/pause_button");
             pauseButtonTextureHovered = Content.Load<Texture2D>("ButtonTexture/pause_button_hover");
@@ -102,7 +102,7 @@ namespace Home
             pauseButton.onClick += PauseGame;
 
 
-            restartButton = new Button(200, 450, 200, 100, restartButton1Texture, restartButton1TextureHover);
+            restartButton = new Button(200, 450, 200, 100, restartButtonTexture, restartButtonTextureHover);
 
             restartButton.onClick += RestartGame;
 
